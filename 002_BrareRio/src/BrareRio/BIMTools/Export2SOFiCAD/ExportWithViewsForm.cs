@@ -1,0 +1,689 @@
+using System;
+using System.Collections.Generic;
+using System.Windows.Forms;
+using System.IO;
+using Autodesk.Revit.DB;
+
+namespace BrareRio.BIMTools.Export2SOFiCAD
+{
+    /// <summary>
+    /// Export dialog that edits an ExportDWGData in place. The user's export type lives in
+    /// m_eExportType and reaches the data only on save, while ValidateExportFolder writes a derived
+    /// type to the data whenever the path is checked.
+    /// </summary>
+    public class ExportWithViewsForm : System.Windows.Forms.Form
+    {
+        #region Ayuda
+        private void button2_Click(object sender, EventArgs e)
+        {
+            string helpFile = "Export2SOFiCAD_0.pdf";
+            CmdHelp.openHelpPdf(helpFile);
+        }
+        #endregion Ayuda
+
+        public enum ExportType
+        {
+            // export all
+            eFull = 0,
+            // export XREFs and not Masterbestand
+            eXREFOnly = 1,
+            // export Masterbestand only
+            eMasterOnly = 2
+        }
+
+        /// <summary>
+        /// the whole export data
+        /// </summary>
+        ExportDWGData m_exportData;
+
+        /// <summary>
+        /// export type
+        /// </summary>
+        ExportType m_eExportType = ExportType.eFull;
+
+        /// <summary>
+        /// Resource Provider
+        /// </summary>
+        ResourceProvider m_resMgr = null;
+
+        /// <summary>
+        /// REVIT application language.
+        /// </summary>
+        Autodesk.Revit.ApplicationServices.LanguageType m_languageType = Autodesk.Revit.ApplicationServices.LanguageType.English_USA;
+
+        /// <summary>
+        /// constructor
+        /// </summary>
+        /// <param name="data"></param>
+        /// <param name="contain3DView"></param>
+        public ExportWithViewsForm(ExportDWGData data, bool contain3DView, ResourceProvider resMgr, Autodesk.Revit.ApplicationServices.LanguageType lt)
+        {
+            // All four fields are set before InitializeComponent and InitializeControls, because
+            // SetVisibility, reached from InitializeControls, reads m_eExportType, m_exportData
+            // and m_resMgr.
+            m_exportData = data;
+            m_eExportType = data.ExportType;
+            m_resMgr = resMgr;
+            m_languageType = lt;
+            InitializeComponent();
+            InitializeControls();
+        }
+
+        /// <summary>
+        /// initialize controls
+        /// </summary>
+        private void InitializeControls()
+        {
+            textBoxSaveAs.Text = m_exportData.ExportFolder + "\\" + m_exportData.ExportFileName;
+            // Each combo's SelectedIndex later indexes the matching Enum* list in
+            // buttonSave_Click, so each display list must match its Enum* list in order and
+            // length. Setting SelectedIndex on an empty list throws.
+            comboBoxLayersAndProperties.DataSource = m_exportData.LayersAndProperties;
+            comboBoxLayersAndProperties.SelectedIndex = 0;
+            comboBoxLayerSettings.DataSource = m_exportData.LayerMapping;
+            comboBoxLayerSettings.SelectedIndex = 0;
+            comboBoxLinetypeScaling.DataSource = m_exportData.LineScaling;
+            // Starts on the third entry, so LineScaling needs at least three items.
+            comboBoxLinetypeScaling.SelectedIndex = 2;
+            comboBoxCoorSystem.DataSource = m_exportData.CoorSystem;
+            comboBoxCoorSystem.SelectedIndex = 0;
+            comboBoxDWGUnit.DataSource = m_exportData.Units;
+            comboBoxDWGUnit.SelectedIndex = 0;
+
+            comboBoxAcadFileFormat.DataSource = m_exportData.EnumFileVersion;
+            comboBoxAcadFileFormat.SelectedIndex = 0;
+
+            textBoxTemplate.Text = m_exportData.TemplateFolder + "\\" + m_exportData.TemplateFile;
+
+            SetVisibility();
+        }
+
+        private void SetVisibility()
+        {
+            radioButton1.Checked = (m_eExportType == ExportType.eFull);
+            radioButton2.Checked = (m_eExportType == ExportType.eXREFOnly);
+            // Reference-only and master-only are offered only when an earlier export exists at the
+            // target path. radioButton3 is never checked here; its state comes from the user's
+            // click.
+            radioButton2.Enabled = m_exportData.XMLExists;
+            radioButton3.Enabled = m_exportData.XMLExists;
+            buttonSelectViews.Enabled = (m_eExportType == ExportType.eXREFOnly);
+
+            if (m_eExportType == ExportType.eXREFOnly)
+            {
+                // Equal counts are taken as all views selected; only the sizes are compared, not
+                // the members.
+                if (m_exportData.SelectViewsData.PrintableViews.Size == m_exportData.SelectViewsData.SelectedViews.Size)
+                    label1.Text = m_resMgr.GetString("ALL_VIEWS");
+                else
+                    label1.Text = m_resMgr.GetString("SELECTED_VIEWS");
+            }
+            else
+            {
+                label1.Text = "";
+            }
+
+            // An empty template folder disables the template controls; nothing in this form
+            // enables them again.
+            if (m_exportData.TemplateFolder == "")
+            {
+                textBoxTemplate.Enabled = false;
+                label2.Enabled = false;
+                buttonTemplate.Enabled = false;
+            }
+        }
+
+        /// <summary>
+        /// Select Views/Sheets using SelectViewsForm
+        /// </summary>
+        /// <param name="sender"></param>
+        /// <param name="e"></param>
+        private void buttonSelectViews_Click(object sender, EventArgs e)
+        {
+            using (SelectViewsForm f = new SelectViewsForm(m_exportData.SelectViewsData, m_resMgr))
+            {
+                // SelectViewsForm can return Retry to be shown again; the loop reopens it until
+                // any other result comes back.
+                while (DialogResult.Retry == f.ShowDialog())
+                {
+                }
+                // Refreshes label1, since the number of selected views may have changed.
+                SetVisibility();
+            }
+        }
+
+        private void buttonBrowser_Click(object sender, EventArgs e)
+        {
+            string path = string.Empty;
+            int selectedFormat = -1;
+            DialogResult result = MainData.ShowSaveDialog(m_exportData, ref path, ref selectedFormat);
+            if (result != DialogResult.Cancel)
+            {
+                // save selected settings
+                textBoxSaveAs.Text = path;
+                // This runs before line 150 because it recomputes XMLExists and data.ExportType
+                // for the new path, and line 150 then adopts that type.
+                ValidateExportFolder();
+                // selectedFormat is one-based, so format 1 maps to EnumFileVersion[0].
+                m_exportData.ExportFileVersion = m_exportData.EnumFileVersion[selectedFormat - 1];
+                m_exportData.ExportFileName = Path.GetFileNameWithoutExtension(path);
+                m_exportData.ExportFolder = Path.GetDirectoryName(path);
+                m_eExportType = this.m_exportData.ExportType;
+
+                string newname = MainData.LayerFile(m_exportData.ExportFolder, Path.GetFileNameWithoutExtension(m_exportData.ExportFileName), m_languageType);
+
+                modifyLayerMappings(newname);
+
+                SetVisibility();
+            }
+        }
+
+        private void buttonSave_Click(object sender, EventArgs e)
+        {
+            // Validation also overwrites data.ExportType with the derived type; line 173 then
+            // replaces it with the user's choice, so that assignment must stay after this call.
+            bool bRet = ValidateExportFolder();
+            if (bRet)
+            {
+                // save selected settings
+                m_exportData.ExportLayersAndProperties = m_exportData.EnumLayersAndProperties[comboBoxLayersAndProperties.SelectedIndex];
+                m_exportData.ExportLayerMapping = m_exportData.EnumLayerMapping[comboBoxLayerSettings.SelectedIndex];
+                m_exportData.ExportLineScaling = m_exportData.EnumLineScaling[comboBoxLinetypeScaling.SelectedIndex];
+                m_exportData.ExportCoorSystem = m_exportData.EnumCoorSystem[comboBoxCoorSystem.SelectedIndex];
+                m_exportData.ExportFileVersion = m_exportData.EnumFileVersion[comboBoxAcadFileFormat.SelectedIndex];
+                m_exportData.ExportUnit = m_exportData.EnumUnits[comboBoxDWGUnit.SelectedIndex];
+                m_exportData.ExportAreas = checkBoxExportingAreas.Checked;
+                m_exportData.ExportType = m_eExportType;
+     
+                try
+                {
+                    bool bOk = m_exportData.Export();
+
+                    if (!bOk)
+                    {
+                        string errString = m_resMgr.GetString("CANNOT_EXPORT");
+                        // Replace fills the {0} placeholder without string.Format, so other braces
+                        // in the resource text cause no FormatException.
+                        string msg = errString.Replace("{0}", m_exportData.ExportFileName);
+                        MessageBox.Show(msg, "Export", MessageBoxButtons.OK, MessageBoxIcon.Warning);
+
+                        // Abort tells the caller the export did not complete; the dialog closes in
+                        // both the failure and the exception case.
+                        this.DialogResult = DialogResult.Abort;
+                        this.Close();
+                        return;
+                    }
+                }
+                catch (Exception ex)
+                {
+                    MessageBox.Show(ex.ToString(), m_resMgr.GetString("Export_Failed"), MessageBoxButtons.OK, MessageBoxIcon.Warning);
+
+                    this.DialogResult = DialogResult.Abort;
+                    this.Close();
+                    return;
+                }
+
+
+                this.DialogResult = DialogResult.OK;
+
+                this.Close();
+
+
+                SetVisibility();
+            }
+        }
+
+        /// <summary>
+        /// Validate the Export folder and Filename
+        /// </summary>
+        /// <returns></returns>
+
+        private bool ValidateExportFolder()
+        {
+            string path = textBoxSaveAs.Text;
+            if (String.IsNullOrEmpty(path))
+            {
+                MessageBox.Show(m_resMgr.GetString("Please_specify_the_folder_and_file_name"), "Information", MessageBoxButtons.OK, MessageBoxIcon.Information);
+                textBoxSaveAs.Focus();
+                return false;
+            }
+
+            // A backslash is required so Path.GetDirectoryName yields a folder; a bare file name
+            // is rejected.
+            if (path.Contains("\\") == false)
+            {
+                MessageBox.Show(m_resMgr.GetString("Please specify file name!"), "Information", MessageBoxButtons.OK, MessageBoxIcon.Information);
+                textBoxSaveAs.Focus();
+                return false;
+            }
+
+            string folder = Path.GetDirectoryName(path);
+            if (Directory.Exists(folder) == false)
+            {
+                MessageBox.Show(m_resMgr.GetString("The_specified_folder_does_not_exist"), "Information", MessageBoxButtons.OK, MessageBoxIcon.Information);
+                textBoxSaveAs.Focus();
+                return false;
+            }
+
+            // The extension is dropped: "C:\out\plan.dwg" gives file name "plan" and folder
+            // "C:\out".
+            m_exportData.ExportFileName = Path.GetFileNameWithoutExtension(path);
+            m_exportData.ExportFolder = folder;
+            string xmlFile = MainData.xmlFileName(m_exportData.ExportFolder, Path.GetFileNameWithoutExtension(m_exportData.ExportFileName));
+            string dwgFile = m_exportData.ExportFolder + "\\" + Path.GetFileNameWithoutExtension(m_exportData.ExportFileName) + ".dwg";
+            // An earlier export counts only when both the XML file and the matching .dwg exist;
+            // either one alone gives false and a full export.
+            m_exportData.XMLExists = (File.Exists(xmlFile) && File.Exists(dwgFile));
+            m_exportData.ExportType = (m_exportData.XMLExists == true) ? ExportType.eXREFOnly : ExportType.eFull;
+
+            return true;
+        }
+
+        private void buttonTemplate_Click(object sender, EventArgs e)
+        {
+            string path = string.Empty;
+            DialogResult result = MainData.ShowTemplateDialog(m_exportData, ref path, m_resMgr);
+            if (result != DialogResult.Cancel)
+            {
+                // save selected settings
+                textBoxTemplate.Text = path;
+                m_exportData.TemplateFile = path;
+                // The layer file name comes from the export folder and file name, not from the
+                // chosen template path.
+                string newname2 = MainData.LayerFile(m_exportData.ExportFolder, Path.GetFileNameWithoutExtension(m_exportData.ExportFileName), m_languageType);
+
+                modifyLayerMappings(newname2);
+
+            }
+        }
+
+        private void button1_Click(object sender, EventArgs e)
+        {
+            string path = string.Empty;
+            DialogResult result = MainData.ShowLayerFileDialog(m_exportData, ref path, m_resMgr);
+            if (result != DialogResult.Cancel)
+            {
+                modifyLayerMappings(path);
+
+                comboBoxLayerSettings.DataSource = m_exportData.LayerMapping;
+                comboBoxLayerSettings.SelectedIndex = 0;
+            }
+        }
+
+        private void radioButton1_CheckedChanged(object sender, EventArgs e)
+        {
+            // Bound to Click of all three radio buttons and to CheckedChanged of radioButton1, so
+            // it reads every button rather than the sender.
+            if (radioButton1.Checked)
+            {
+                m_eExportType = ExportType.eFull;
+            }
+            if (radioButton3.Checked)
+            {
+                m_eExportType = ExportType.eMasterOnly;
+            }
+            if (radioButton2.Checked)
+            {
+                m_eExportType = ExportType.eXREFOnly;
+            }
+
+            SetVisibility();
+        }
+
+        private void comboBoxLayerSettings_SelectedIndexChanged(object sender, EventArgs e)
+        {
+            var LayerMapping = m_exportData.ExportLayerMapping;
+        }
+
+        /// <summary>
+        /// Modify installed LayerMapping Dictionary via Custom mapping file
+        /// </summary>
+        /// <param name="newstring">Path of the custom mapping file</param>
+
+        private void modifyLayerMappings(String newstring)
+        {
+            // The returned index must be valid for the current list of comboBoxLayerSettings, or
+            // setting it throws.
+            var selindex = m_exportData.modifyLayerMappings(newstring);
+            comboBoxLayerSettings.SelectedIndex = selindex;
+        }
+        private void comboBoxLayersAndProperties_SelectedIndexChanged(object sender, EventArgs e)
+        {
+        }
+
+        private void textBoxSaveAs_Leave(object sender, EventArgs e)
+        {
+
+            // Validating on leave refreshes XMLExists and the export type so the radio buttons
+            // follow a typed path; an invalid path shows its message each time focus leaves.
+            ValidateExportFolder();
+            SetVisibility();
+        }
+
+        #region Windows Form Designer generated code
+
+        private System.ComponentModel.IContainer components = null;
+        private System.Windows.Forms.TextBox textBoxSaveAs;
+        private System.Windows.Forms.Label labelSaveAs;
+        private System.Windows.Forms.Button buttonSave;
+        private System.Windows.Forms.Button buttonCancel;
+        private System.Windows.Forms.Button buttonBrowser;
+        private System.Windows.Forms.Button buttonSelectViews;
+        private System.Windows.Forms.GroupBox groupBoxRange;
+        private System.Windows.Forms.GroupBox Details;
+        private System.Windows.Forms.Button buttonTemplate;
+        private System.Windows.Forms.TextBox textBoxTemplate;
+        private System.Windows.Forms.ComboBox comboBoxAcadFileFormat;
+        private System.Windows.Forms.Label label3;
+        private System.Windows.Forms.Label label2;
+        private System.Windows.Forms.CheckBox checkBoxExportingAreas;
+        private System.Windows.Forms.ComboBox comboBoxDWGUnit;
+        private System.Windows.Forms.Label labelDWGUnit;
+        private System.Windows.Forms.ComboBox comboBoxCoorSystem;
+        private System.Windows.Forms.Label labelCoorSystem;
+        private System.Windows.Forms.ComboBox comboBoxLinetypeScaling;
+        private System.Windows.Forms.Label labelLinetypeScaling;
+        private System.Windows.Forms.ComboBox comboBoxLayerSettings;
+        private System.Windows.Forms.Label labelLayerSettings;
+        private System.Windows.Forms.ComboBox comboBoxLayersAndProperties;
+        private System.Windows.Forms.Label labelLayersAndProperties;
+        private System.Windows.Forms.RadioButton radioButton3;
+        private System.Windows.Forms.RadioButton radioButton2;
+        private System.Windows.Forms.RadioButton radioButton1;
+        private System.Windows.Forms.Button button1;
+        private System.Windows.Forms.Label label1;
+        private System.Windows.Forms.Button button2;
+
+        protected override void Dispose(bool disposing)
+        {
+            if (disposing && (components != null))
+            {
+                components.Dispose();
+            }
+            base.Dispose(disposing);
+        }
+
+        private void InitializeComponent()
+        {
+            System.ComponentModel.ComponentResourceManager resources = new System.ComponentModel.ComponentResourceManager(typeof(ExportWithViewsForm));
+            this.textBoxSaveAs = new System.Windows.Forms.TextBox();
+            this.labelSaveAs = new System.Windows.Forms.Label();
+            this.buttonSave = new System.Windows.Forms.Button();
+            this.buttonCancel = new System.Windows.Forms.Button();
+            this.buttonBrowser = new System.Windows.Forms.Button();
+            this.buttonSelectViews = new System.Windows.Forms.Button();
+            this.groupBoxRange = new System.Windows.Forms.GroupBox();
+            this.label1 = new System.Windows.Forms.Label();
+            this.radioButton3 = new System.Windows.Forms.RadioButton();
+            this.radioButton2 = new System.Windows.Forms.RadioButton();
+            this.radioButton1 = new System.Windows.Forms.RadioButton();
+            this.Details = new System.Windows.Forms.GroupBox();
+            this.button1 = new System.Windows.Forms.Button();
+            this.buttonTemplate = new System.Windows.Forms.Button();
+            this.textBoxTemplate = new System.Windows.Forms.TextBox();
+            this.comboBoxAcadFileFormat = new System.Windows.Forms.ComboBox();
+            this.label3 = new System.Windows.Forms.Label();
+            this.label2 = new System.Windows.Forms.Label();
+            this.checkBoxExportingAreas = new System.Windows.Forms.CheckBox();
+            this.comboBoxDWGUnit = new System.Windows.Forms.ComboBox();
+            this.labelDWGUnit = new System.Windows.Forms.Label();
+            this.comboBoxCoorSystem = new System.Windows.Forms.ComboBox();
+            this.labelCoorSystem = new System.Windows.Forms.Label();
+            this.comboBoxLinetypeScaling = new System.Windows.Forms.ComboBox();
+            this.labelLinetypeScaling = new System.Windows.Forms.Label();
+            this.comboBoxLayerSettings = new System.Windows.Forms.ComboBox();
+            this.labelLayerSettings = new System.Windows.Forms.Label();
+            this.comboBoxLayersAndProperties = new System.Windows.Forms.ComboBox();
+            this.labelLayersAndProperties = new System.Windows.Forms.Label();
+            this.button2 = new System.Windows.Forms.Button();
+            this.groupBoxRange.SuspendLayout();
+            this.Details.SuspendLayout();
+            this.SuspendLayout();
+            // 
+            // textBoxSaveAs
+            // 
+            resources.ApplyResources(this.textBoxSaveAs, "textBoxSaveAs");
+            this.textBoxSaveAs.Name = "textBoxSaveAs";
+            this.textBoxSaveAs.Leave += new System.EventHandler(this.textBoxSaveAs_Leave);
+            // 
+            // labelSaveAs
+            // 
+            resources.ApplyResources(this.labelSaveAs, "labelSaveAs");
+            this.labelSaveAs.Name = "labelSaveAs";
+            // 
+            // buttonSave
+            // 
+            resources.ApplyResources(this.buttonSave, "buttonSave");
+            this.buttonSave.Name = "buttonSave";
+            this.buttonSave.UseVisualStyleBackColor = true;
+            this.buttonSave.Click += new System.EventHandler(this.buttonSave_Click);
+            // 
+            // buttonCancel
+            // 
+            resources.ApplyResources(this.buttonCancel, "buttonCancel");
+            this.buttonCancel.DialogResult = System.Windows.Forms.DialogResult.Cancel;
+            this.buttonCancel.Name = "buttonCancel";
+            this.buttonCancel.UseVisualStyleBackColor = true;
+            // 
+            // buttonBrowser
+            // 
+            resources.ApplyResources(this.buttonBrowser, "buttonBrowser");
+            this.buttonBrowser.Name = "buttonBrowser";
+            this.buttonBrowser.UseVisualStyleBackColor = true;
+            this.buttonBrowser.Click += new System.EventHandler(this.buttonBrowser_Click);
+            // 
+            // buttonSelectViews
+            // 
+            resources.ApplyResources(this.buttonSelectViews, "buttonSelectViews");
+            this.buttonSelectViews.Name = "buttonSelectViews";
+            this.buttonSelectViews.UseVisualStyleBackColor = true;
+            this.buttonSelectViews.Click += new System.EventHandler(this.buttonSelectViews_Click);
+            // 
+            // groupBoxRange
+            // 
+            resources.ApplyResources(this.groupBoxRange, "groupBoxRange");
+            this.groupBoxRange.Controls.Add(this.label1);
+            this.groupBoxRange.Controls.Add(this.radioButton3);
+            this.groupBoxRange.Controls.Add(this.radioButton2);
+            this.groupBoxRange.Controls.Add(this.radioButton1);
+            this.groupBoxRange.Controls.Add(this.buttonSelectViews);
+            this.groupBoxRange.Name = "groupBoxRange";
+            this.groupBoxRange.TabStop = false;
+            // 
+            // label1
+            // 
+            resources.ApplyResources(this.label1, "label1");
+            this.label1.Name = "label1";
+            // 
+            // radioButton3
+            // 
+            resources.ApplyResources(this.radioButton3, "radioButton3");
+            this.radioButton3.Name = "radioButton3";
+            this.radioButton3.TabStop = true;
+            this.radioButton3.UseVisualStyleBackColor = true;
+            this.radioButton3.Click += new System.EventHandler(this.radioButton1_CheckedChanged);
+            // 
+            // radioButton2
+            // 
+            resources.ApplyResources(this.radioButton2, "radioButton2");
+            this.radioButton2.Name = "radioButton2";
+            this.radioButton2.TabStop = true;
+            this.radioButton2.UseVisualStyleBackColor = true;
+            this.radioButton2.Click += new System.EventHandler(this.radioButton1_CheckedChanged);
+            // 
+            // radioButton1
+            // 
+            resources.ApplyResources(this.radioButton1, "radioButton1");
+            this.radioButton1.Name = "radioButton1";
+            this.radioButton1.TabStop = true;
+            this.radioButton1.UseVisualStyleBackColor = true;
+            this.radioButton1.CheckedChanged += new System.EventHandler(this.radioButton1_CheckedChanged);
+            this.radioButton1.Click += new System.EventHandler(this.radioButton1_CheckedChanged);
+            // 
+            // Details
+            // 
+            resources.ApplyResources(this.Details, "Details");
+            this.Details.Controls.Add(this.button1);
+            this.Details.Controls.Add(this.buttonTemplate);
+            this.Details.Controls.Add(this.textBoxTemplate);
+            this.Details.Controls.Add(this.comboBoxAcadFileFormat);
+            this.Details.Controls.Add(this.label3);
+            this.Details.Controls.Add(this.label2);
+            this.Details.Controls.Add(this.checkBoxExportingAreas);
+            this.Details.Controls.Add(this.comboBoxDWGUnit);
+            this.Details.Controls.Add(this.labelDWGUnit);
+            this.Details.Controls.Add(this.comboBoxCoorSystem);
+            this.Details.Controls.Add(this.labelCoorSystem);
+            this.Details.Controls.Add(this.comboBoxLinetypeScaling);
+            this.Details.Controls.Add(this.labelLinetypeScaling);
+            this.Details.Controls.Add(this.comboBoxLayerSettings);
+            this.Details.Controls.Add(this.labelLayerSettings);
+            this.Details.Controls.Add(this.comboBoxLayersAndProperties);
+            this.Details.Controls.Add(this.labelLayersAndProperties);
+            this.Details.Name = "Details";
+            this.Details.TabStop = false;
+            // 
+            // button1
+            // 
+            resources.ApplyResources(this.button1, "button1");
+            this.button1.Name = "button1";
+            this.button1.UseVisualStyleBackColor = true;
+            this.button1.Click += new System.EventHandler(this.button1_Click);
+            // 
+            // buttonTemplate
+            // 
+            resources.ApplyResources(this.buttonTemplate, "buttonTemplate");
+            this.buttonTemplate.Name = "buttonTemplate";
+            this.buttonTemplate.UseVisualStyleBackColor = true;
+            this.buttonTemplate.Click += new System.EventHandler(this.buttonTemplate_Click);
+            // 
+            // textBoxTemplate
+            // 
+            resources.ApplyResources(this.textBoxTemplate, "textBoxTemplate");
+            this.textBoxTemplate.Name = "textBoxTemplate";
+            // 
+            // comboBoxAcadFileFormat
+            // 
+            resources.ApplyResources(this.comboBoxAcadFileFormat, "comboBoxAcadFileFormat");
+            this.comboBoxAcadFileFormat.DropDownStyle = System.Windows.Forms.ComboBoxStyle.DropDownList;
+            this.comboBoxAcadFileFormat.FormattingEnabled = true;
+            this.comboBoxAcadFileFormat.Name = "comboBoxAcadFileFormat";
+            // 
+            // label3
+            // 
+            resources.ApplyResources(this.label3, "label3");
+            this.label3.Name = "label3";
+            // 
+            // label2
+            // 
+            resources.ApplyResources(this.label2, "label2");
+            this.label2.Name = "label2";
+            // 
+            // checkBoxExportingAreas
+            // 
+            resources.ApplyResources(this.checkBoxExportingAreas, "checkBoxExportingAreas");
+            this.checkBoxExportingAreas.Name = "checkBoxExportingAreas";
+            this.checkBoxExportingAreas.UseVisualStyleBackColor = true;
+            // 
+            // comboBoxDWGUnit
+            // 
+            resources.ApplyResources(this.comboBoxDWGUnit, "comboBoxDWGUnit");
+            this.comboBoxDWGUnit.DropDownStyle = System.Windows.Forms.ComboBoxStyle.DropDownList;
+            this.comboBoxDWGUnit.FormattingEnabled = true;
+            this.comboBoxDWGUnit.Name = "comboBoxDWGUnit";
+            // 
+            // labelDWGUnit
+            // 
+            resources.ApplyResources(this.labelDWGUnit, "labelDWGUnit");
+            this.labelDWGUnit.Name = "labelDWGUnit";
+            // 
+            // comboBoxCoorSystem
+            // 
+            resources.ApplyResources(this.comboBoxCoorSystem, "comboBoxCoorSystem");
+            this.comboBoxCoorSystem.DropDownStyle = System.Windows.Forms.ComboBoxStyle.DropDownList;
+            this.comboBoxCoorSystem.FormattingEnabled = true;
+            this.comboBoxCoorSystem.Name = "comboBoxCoorSystem";
+            // 
+            // labelCoorSystem
+            // 
+            resources.ApplyResources(this.labelCoorSystem, "labelCoorSystem");
+            this.labelCoorSystem.Name = "labelCoorSystem";
+            // 
+            // comboBoxLinetypeScaling
+            // 
+            resources.ApplyResources(this.comboBoxLinetypeScaling, "comboBoxLinetypeScaling");
+            this.comboBoxLinetypeScaling.DropDownStyle = System.Windows.Forms.ComboBoxStyle.DropDownList;
+            this.comboBoxLinetypeScaling.FormattingEnabled = true;
+            this.comboBoxLinetypeScaling.Name = "comboBoxLinetypeScaling";
+            // 
+            // labelLinetypeScaling
+            // 
+            resources.ApplyResources(this.labelLinetypeScaling, "labelLinetypeScaling");
+            this.labelLinetypeScaling.Name = "labelLinetypeScaling";
+            // 
+            // comboBoxLayerSettings
+            // 
+            resources.ApplyResources(this.comboBoxLayerSettings, "comboBoxLayerSettings");
+            this.comboBoxLayerSettings.DropDownStyle = System.Windows.Forms.ComboBoxStyle.DropDownList;
+            this.comboBoxLayerSettings.FormattingEnabled = true;
+            this.comboBoxLayerSettings.Name = "comboBoxLayerSettings";
+            this.comboBoxLayerSettings.SelectedIndexChanged += new System.EventHandler(this.comboBoxLayerSettings_SelectedIndexChanged);
+            // 
+            // labelLayerSettings
+            // 
+            resources.ApplyResources(this.labelLayerSettings, "labelLayerSettings");
+            this.labelLayerSettings.Name = "labelLayerSettings";
+            // 
+            // comboBoxLayersAndProperties
+            // 
+            resources.ApplyResources(this.comboBoxLayersAndProperties, "comboBoxLayersAndProperties");
+            this.comboBoxLayersAndProperties.DropDownStyle = System.Windows.Forms.ComboBoxStyle.DropDownList;
+            this.comboBoxLayersAndProperties.DropDownWidth = 350;
+            this.comboBoxLayersAndProperties.FormattingEnabled = true;
+            this.comboBoxLayersAndProperties.Name = "comboBoxLayersAndProperties";
+            this.comboBoxLayersAndProperties.SelectedIndexChanged += new System.EventHandler(this.comboBoxLayersAndProperties_SelectedIndexChanged);
+            // 
+            // labelLayersAndProperties
+            // 
+            resources.ApplyResources(this.labelLayersAndProperties, "labelLayersAndProperties");
+            this.labelLayersAndProperties.Name = "labelLayersAndProperties";
+            // 
+            // button2
+            // 
+            resources.ApplyResources(this.button2, "button2");
+            this.button2.Name = "button2";
+            this.button2.UseVisualStyleBackColor = true;
+            this.button2.Click += new System.EventHandler(this.button2_Click);
+            // 
+            // ExportWithViewsForm
+            // 
+            this.AcceptButton = this.buttonSave;
+            resources.ApplyResources(this, "$this");
+            this.AutoScaleMode = System.Windows.Forms.AutoScaleMode.Font;
+            this.CancelButton = this.buttonCancel;
+            this.Controls.Add(this.button2);
+            this.Controls.Add(this.Details);
+            this.Controls.Add(this.groupBoxRange);
+            this.Controls.Add(this.buttonCancel);
+            this.Controls.Add(this.buttonBrowser);
+            this.Controls.Add(this.buttonSave);
+            this.Controls.Add(this.labelSaveAs);
+            this.Controls.Add(this.textBoxSaveAs);
+            this.FormBorderStyle = System.Windows.Forms.FormBorderStyle.FixedDialog;
+            this.MaximizeBox = false;
+            this.MinimizeBox = false;
+            this.Name = "ExportWithViewsForm";
+            this.ShowIcon = false;
+            this.ShowInTaskbar = false;
+            this.groupBoxRange.ResumeLayout(false);
+            this.groupBoxRange.PerformLayout();
+            this.Details.ResumeLayout(false);
+            this.Details.PerformLayout();
+            this.ResumeLayout(false);
+            this.PerformLayout();
+        }
+
+        #endregion
+
+    }
+}

@@ -68,7 +68,7 @@ namespace BrareRio
     public void saveSupportPaths()
     {
       // open the config for writing
-      RegistryKey reg = Registry.CurrentUser;
+      RegistryKey reg = Microsoft.Win32.Registry.CurrentUser;
       // The key is opened writable under HKEY_CURRENT_USER and is not created; if it is missing,
       // sub is null and SetValue throws.
       RegistryKey sub = reg.OpenSubKey(this.RegistryConfigPath, true);
@@ -108,7 +108,7 @@ namespace BrareRio
         // retrieve the path list from the registry
         if ((this.RegistryConfigPath != null) && (this.RegistryConfigPath.Length > 0))
         {
-          RegistryKey reg = Registry.CurrentUser;
+          RegistryKey reg = Microsoft.Win32.Registry.CurrentUser;
           RegistryKey sub = reg.OpenSubKey(this.RegistryConfigPath, false);
 
           if (sub != null)

@@ -25,6 +25,24 @@ namespace BrareRio
 	{
 	    return m_BrareRioVersion;
 	}
+        /// <summary>
+        /// The per-user folder that the files are copied to.
+        /// </summary>
+        public static string UserDataCachePath
+        {
+            get
+            {
+            string appDataDir = System.Environment.GetFolderPath(System.Environment.SpecialFolder.ApplicationData) + "\\BrareRio\\" + m_revitVersion + "\\BrareRio for Revit " + m_BrareRioVersion ;
+            if (CurrentProcess.Information.Is64Bit())
+            {
+                // 64-bit processes get their own folder, e.g. "BrareRio for Revit 2012 X64\".
+                appDataDir += " X64";
+            }
+            appDataDir += "\\";
+            return appDataDir;
+            }
+        }
+
         private string m_sourceDir;
         private string m_destDir;
 
@@ -33,15 +51,7 @@ namespace BrareRio
         {
             // No separator is added, so source must already end with a path separator.
             m_sourceDir = source + "UserDataCache";
-            string appDataDir = System.Environment.GetFolderPath(System.Environment.SpecialFolder.ApplicationData) + "\\BrareRio\\" + m_revitVersion + "\\BrareRio for Revit " + m_BrareRioVersion ;
-            if (CurrentProcess.Information.Is64Bit())
-            {
-                // 64-bit processes get their own folder, e.g. "BrareRio for Revit 2012 X64\".
-                appDataDir += " X64";
-            }
-            appDataDir += "\\";
-
-            m_destDir = appDataDir;
+            m_destDir = UserDataCachePath;
 
             m_resMgr = PureMgdUtilsResourceMgr.instance().getProvider();
             

@@ -4,7 +4,6 @@ using System.Linq;
 using Autodesk.Revit.DB;
 using Autodesk.Revit.DB.Structure;
 
-using BrareRio.Geometries;
 using GeometryObject = Autodesk.Revit.DB.GeometryObject;
 using Point = Autodesk.Revit.DB.Point;
 using Math = BrareRio.Utils.Math;

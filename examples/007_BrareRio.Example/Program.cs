@@ -1,0 +1,53 @@
+// Plays Revit's part for the framework library 007: registers a plugin, raises document events
+// through the stand-in, and runs a command through ExternalCommandBase.
+using System;
+using Autodesk.Revit.ApplicationServices;
+using Autodesk.Revit.DB;
+using Autodesk.Revit.DB.Events;
+using Autodesk.Revit.UI;
+using Autodesk.Revit.UI.Events;
+
+namespace BrareRio.Example
+{
+  class PrintingPlugin : ApplicationPlugin
+  {
+    public PrintingPlugin() : base(new AddInId(Guid.NewGuid()), "", "PrintingPlugin") { }
+    public override void OnDocumentOpened(object sender, DocumentOpenedEventArgs e) { Console.WriteLine(Name + ": opened " + e.Document.Title); }
+    public override void OnDocumentSaving(object sender, DocumentSavingEventArgs e) { Console.WriteLine(Name + ": saving " + e.Document.Title); }
+    public override void OnDocumentSwitched(UIApplication uiApp, Document doc) { Console.WriteLine(Name + ": switched to " + doc.Title); }
+  }
+
+  class CmdReport : ExternalCommandBase
+  {
+    protected override Result subExecute(ExternalCommandData revit, ref string message, ElementSet elements)
+    {
+      Document doc = Application.instance().RevitDocument;
+      Console.WriteLine("Command runs in " + doc.Title + " (" + doc.PathName + ")");
+      return Result.Succeeded;
+    }
+  }
+
+  class Program
+  {
+    static int Main(string[] args)
+    {
+      string folder = args.Length > 0 ? args[0] : System.IO.Path.GetTempPath();
+      var app = new Autodesk.Revit.ApplicationServices.Application();
+      var uiApp = new UIApplication(app);
+      var first = new Document(app, System.IO.Path.Combine(folder, "First.rvt"));
+      var second = new Document(app, System.IO.Path.Combine(folder, "Second.rvt"));
+      View firstView = new View3D(first) { Name = "{3D}" }, secondView = new View3D(second) { Name = "{3D}" };
+
+      Application.instance().addPlugin(new PrintingPlugin());
+      Application.instance().OnDocumentOpened(app, new DocumentOpenedEventArgs(first));
+      Application.instance().OnDocumentSaving(app, new DocumentSavingEventArgs(first));
+      Application.instance().OnViewActivated(uiApp, new ViewActivatedEventArgs(firstView, secondView));
+
+      uiApp.ActiveUIDocument = new UIDocument(second);
+      string message = "";
+      Result result = new CmdReport().Execute(new ExternalCommandData(uiApp), ref message, new ElementSet());
+      Console.WriteLine("Result: " + result);
+      return result == Result.Succeeded ? 0 : 1;
+    }
+  }
+}

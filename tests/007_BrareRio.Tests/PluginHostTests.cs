@@ -24,6 +24,30 @@ namespace BrareRio.Tests
       public override void OnDocumentSwitched(UIApplication uiApp, Document doc) { Calls.Add("Switched " + doc.Title); }
     }
 
+    class CmdProbe : ExternalCommandBase
+    {
+      public Document Seen;
+      public UIDocument SeenUIDocument;
+      protected override Result subExecute(ExternalCommandData revit, ref string message, ElementSet elements)
+      {
+        Seen = Application.instance().RevitDocument;
+        SeenUIDocument = Application.instance().RevitUIDocument;
+        Assert.Same(revit.Application, Application.instance().RevitUIApplication);
+        Assert.Same(Seen, RevitDocument);
+        message = "done";
+        return Result.Cancelled;
+      }
+    }
+
+    class Updater : DynamicUpdaterBase
+    {
+      public Document Seen;
+      public Updater(string name) : base(new AddInId(Guid.NewGuid()), Guid.NewGuid(), name) { }
+      protected override void subExecute(UpdaterData data) { Seen = RevitDocument; }
+      protected override string subGetAdditionalInformation() { return "info"; }
+      protected override ChangePriority subGetChangePriority() { return ChangePriority.Structure; }
+    }
+
     [Fact]
     public void EveryForwarderReachesEveryPlugin()
     {
@@ -48,6 +72,66 @@ namespace BrareRio.Tests
       Assert.Same(a, Application.instance().getPlugin(a.Name));
       Assert.Null(Application.instance().getPlugin(""));
       Assert.Null(Application.instance().getPlugin(null));
+      Assert.Null(Application.instance().getPlugin("unknown"));
+    }
+
+    [Fact]
+    public void ViewActivationSwitchesDocumentOnlyAcrossPaths()
+    {
+      var app = new Autodesk.Revit.ApplicationServices.Application();
+      var uiApp = new UIApplication(app);
+      var first = new Document(app, "/tmp/first.rvt");
+      var second = new Document(app, "/tmp/second.rvt");
+      View plan = new View3D(first), section = new View3D(first), other = new View3D(second);
+      var plugin = new RecordingPlugin("Switch" + Guid.NewGuid());
+      Application.instance().addPlugin(plugin);
+      var activated = new List<View>();
+      EventHandler<ViewActivatedEventArgs> onActivated = (s, e) => activated.Add(e.CurrentActiveView);
+      Application.instance().ViewActivated += onActivated;
+
+      Application.instance().OnViewActivated(uiApp, new ViewActivatedEventArgs(null, plan));
+      Application.instance().OnViewActivated(uiApp, new ViewActivatedEventArgs(plan, section));
+      Application.instance().OnViewActivated(uiApp, new ViewActivatedEventArgs(section, other));
+      Application.instance().OnViewActivated(uiApp, new ViewActivatedEventArgs(other, plan) { Status = EventStatus.Cancelled });
+      Application.instance().ViewActivated -= onActivated;
+
+      Assert.Equal(new[] { "Switched first", "Switched second" }, plugin.Calls);
+      Assert.Equal(new[] { plan, section, other, plan }, activated);
+    }
+
+    [Fact]
+    public void CommandContextHoldsOnlyWhileTheCommandRuns()
+    {
+      var app = new Autodesk.Revit.ApplicationServices.Application();
+      var uiApp = new UIApplication(app) { ActiveUIDocument = new UIDocument(new Document(app, "/tmp/cmd.rvt")) };
+      var cmd = new CmdProbe();
+      string message = "";
+
+      Assert.Equal(Result.Cancelled, cmd.Execute(new ExternalCommandData(uiApp), ref message, new ElementSet()));
+
+      Assert.Equal("done", message);
+      Assert.Same(uiApp.ActiveUIDocument.Document, cmd.Seen);
+      Assert.Same(uiApp.ActiveUIDocument, cmd.SeenUIDocument);
+      Assert.Throws<Exception>(() => Application.instance().RevitDocument);
+      Assert.Throws<Exception>(() => Application.instance().RevitUIApplication);
+      Assert.Throws<Exception>(() => Application.instance().RevitUIDocument);
+    }
+
+    [Fact]
+    public void UpdaterKeepsItsIdAndHandsOnTheData()
+    {
+      var updater = new Updater("Positions");
+      var doc = new Document(new Autodesk.Revit.ApplicationServices.Application());
+
+      updater.Execute(new UpdaterData(doc, new List<ElementId>(), new List<ElementId>(), new List<ElementId>()));
+
+      Assert.Same(doc, updater.Seen);
+      Assert.Equal("Positions", updater.GetUpdaterName());
+      Assert.Equal("info", updater.GetAdditionalInformation());
+      Assert.Equal(ChangePriority.Structure, updater.GetChangePriority());
+      Assert.NotEqual(Guid.Empty, updater.GetUpdaterId().GetGUID());
+      Assert.Throws<ArgumentNullException>(() => new Updater(null));
+      Assert.Throws<ArgumentException>(() => new Updater(""));
     }
   }
 }

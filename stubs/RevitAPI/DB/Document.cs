@@ -95,12 +95,14 @@ namespace Autodesk.Revit.DB
     }
 
     /// <summary>
-    /// Loads this family document into a project as a family of the same title. A family that is
-    /// there already is replaced only when the options allow it; otherwise null comes back.
+    /// Loads this family document into a project, which must have no open transaction, as a family
+    /// of the same title. A family that is there already is replaced only when the options allow
+    /// it; otherwise null comes back.
     /// </summary>
     public Family LoadFamily(Document targetDocument, IFamilyLoadOptions familyLoadOptions)
     {
-      if (!IsFamilyDocument) throw new Autodesk.Revit.Exceptions.InvalidOperationException("This is not a family document.");
+      if (!IsFamilyDocument || targetDocument.m_transaction != null)
+        throw new Autodesk.Revit.Exceptions.InvalidOperationException("Only a family document loads, into a document with no open transaction.");
       Family existing = targetDocument.Elements.OfType<Family>().FirstOrDefault(f => f.Name == Title);
       if (existing != null)
       {
@@ -109,7 +111,7 @@ namespace Autodesk.Revit.DB
         if (!familyLoadOptions.OnFamilyFound(inUse, ref overwrite)) return null;
         return existing;
       }
-      return targetDocument.added(new Family(targetDocument) { Name = Title });
+      return new Family(targetDocument) { Name = Title };
     }
 
     /// <summary>Opens the family as a family document of the session.</summary>

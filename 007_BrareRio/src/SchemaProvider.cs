@@ -12,7 +12,8 @@ namespace BrareRio
     {
         public enum Schema
         {
-            Positioning
+            Positioning,
+            NOD
         }
 
         private static SchemaProvider s_instance;
@@ -36,6 +37,8 @@ namespace BrareRio
             {
                 case Schema.Positioning:
                     return createPositioningSchema();
+                case Schema.NOD:
+                    return createNODSchema();
                 default:
                     throw new System.Exception("Unknown Schema.");
             }
@@ -85,6 +88,24 @@ namespace BrareRio
             // Create a field to store info about the consider material setting
             FieldBuilder fieldBuilderConsMat = schemaBuilder.AddSimpleField("ConsiderMaterialSetting", typeof(bool));
             fieldBuilderConsMat.SetDocumentation("The positioning string had been created using this 'Consider Material' setting.");
+
+            // Finally, release building for this schema
+            return schemaBuilder.Finish();
+        }
+
+        private Autodesk.Revit.DB.ExtensibleStorage.Schema createNODSchema()
+        {
+            // The GUID identifies the schema in stored data; changing it or any field makes
+            // existing data unreadable under the new schema.
+            SchemaBuilder schemaBuilder = new SchemaBuilder(new Guid("602F34EE-B3B5-4E5C-85E2-7F3E6FE38D65"));
+            schemaBuilder.SetSchemaName("BrareRio_Schema_NOD");
+            schemaBuilder.SetVendorId("VENDORID");
+            schemaBuilder.SetReadAccessLevel(AccessLevel.Public);
+            schemaBuilder.SetWriteAccessLevel(AccessLevel.Public);
+
+            // Create a field to store the NOD records
+            FieldBuilder fieldBuilderRecordList = schemaBuilder.AddArrayField("RecordList", typeof(string));
+            fieldBuilderRecordList.SetDocumentation("The NOD records, each stored as 'kwh-kwl-recordIdx//Base64 data'.");
 
             // Finally, release building for this schema
             return schemaBuilder.Finish();

@@ -1,0 +1,19 @@
+namespace BrareRio.DB
+{
+    /// <summary>
+    /// Write modes for CDB records.
+    /// </summary>
+    public enum CdbReadWriteMode
+    {
+        /// <summary>
+        /// The record replaces the first record stored under its keys.
+        /// </summary>
+        kOverwriteRecord = 0,
+
+        /// <summary>
+        /// The record is added after the last one written.
+        /// </summary>
+        kAppendRecord = 1,
+    }
+
+}

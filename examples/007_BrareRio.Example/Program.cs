@@ -23,6 +23,7 @@ namespace BrareRio.Example
     {
       Document doc = Application.instance().RevitDocument;
       Console.WriteLine("Command runs in " + doc.Title + " (" + doc.PathName + ")");
+      GeometryReport.print(doc);
       return Result.Succeeded;
     }
   }

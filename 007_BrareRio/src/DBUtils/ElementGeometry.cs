@@ -392,6 +392,7 @@ namespace BrareRio.DBUtils
 						GeometryElementBasedGeometry geom1 = new GeometryElementBasedGeometry(asGeometryObj1);
 						GeometryElementBasedGeometry geom2 = new GeometryElementBasedGeometry(asGeometryObj2);
 						isEqual = isEqual && geom1.isGeometricallyEqual(geom2);
+						continue;
 					}
 
 					/// We should never encounter real GeometryInstance here.

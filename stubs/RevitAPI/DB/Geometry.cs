@@ -321,10 +321,10 @@ namespace Autodesk.Revit.DB
     public EdgeArray Edges { get { return new EdgeArray(m_edges); } }
     public double SurfaceArea { get { return m_faces.Sum(f => f.Area); } }
 
-    /// <summary>Divergence theorem over the planar faces.</summary>
+    /// <summary>Divergence theorem over the planar faces; a sheet, whose edges are not all shared by two faces, has none.</summary>
     public double Volume
     {
-      get { return m_faces.Sum(f => f.Origin.DotProduct(f.AreaVector)) / 3.0; }
+      get { return m_faces.Sum(f => f.EdgeLoops.m_items.Sum(l => l.Size)) < 2 * m_edges.Count ? 0 : m_faces.Sum(f => f.Origin.DotProduct(f.AreaVector)) / 3.0; }
     }
 
     internal override GeometryObject transformed(Transform t)

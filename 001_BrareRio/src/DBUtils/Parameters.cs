@@ -716,10 +716,10 @@ namespace BrareRio.DBUtils
             colorName = "";
             // The colour is compared as an opaque ARGB value, since FromArgb with three arguments
             // sets alpha to 255.
-            int color = Color.FromArgb(r, g, b).ToArgb();
+            int color = System.Drawing.Color.FromArgb(r, g, b).ToArgb();
             foreach (KnownColor knownColorVal in Enum.GetValues(typeof(KnownColor)))
             {
-                Color knownColor = Color.FromKnownColor(knownColorVal);
+                System.Drawing.Color knownColor = System.Drawing.Color.FromKnownColor(knownColorVal);
                 // System colours are skipped, so only named web colours can match, and the first
                 // match in enum order is returned.
                 if (color == knownColor.ToArgb() && knownColor.IsSystemColor == false)

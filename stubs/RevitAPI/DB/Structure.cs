@@ -46,7 +46,7 @@ namespace Autodesk.Revit.DB.Structure
     }
   }
 
-  public partial class AreaLoad : Element
+  public partial class AreaLoad : LoadBase
   {
     public AreaLoad(Document document) : base(document) { }
     public IList<IList<Curve>> Loops { get; set; } = new List<IList<Curve>>();

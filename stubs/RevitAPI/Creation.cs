@@ -9,7 +9,7 @@ namespace Autodesk.Revit.Creation
   {
     public Line NewLine(XYZ startPoint, XYZ endPoint, bool bound)
     {
-      if (!bound) return NewLineUnbound(startPoint, endPoint - startPoint);
+      if (!bound) return NewLineUnbound(startPoint, endPoint); // unbound: a point and a direction
       if (startPoint.IsAlmostEqualTo(endPoint))
         throw new Autodesk.Revit.Exceptions.ArgumentsInconsistentException("The points are too close to each other.");
       return new Line(startPoint, endPoint - startPoint, 0, startPoint.DistanceTo(endPoint), true);

@@ -217,12 +217,13 @@ namespace BrareRio.DBUtils {
             }
 
             XYZ areaVect = new XYZ();
-            // Sums the cross products of consecutive edge vectors. The last pair, from the closing
-            // edge back to the first, is not included. For a triangle the one term e0×e1 already
-            // equals twice the area vector.
-            for (int i = 0; i < vects.Count - 1; i++) {
+            XYZ pos = new XYZ();
+            // Sums the cross products of each vertex, taken relative to the first, with its
+            // outgoing edge. This gives twice the area vector, e.g. (0,0,2) for the unit square.
+            for (int i = 0; i < vects.Count; i++) {
 
-                areaVect += vects[i].CrossProduct(vects[i + 1]);
+                areaVect += pos.CrossProduct(vects[i]);
+                pos += vects[i];
             }
 
             // Half the projection onto the normal gives the signed area: positive when the

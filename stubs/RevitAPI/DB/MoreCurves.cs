@@ -153,3 +153,18 @@ namespace Autodesk.Revit.Creation
     public NurbSpline NewNurbSpline(IList<XYZ> controlPoints, IList<double> weights) { return new NurbSpline(controlPoints); }
   }
 }
+
+namespace Autodesk.Revit.DB
+{
+  public static partial class GeometryCreationUtilities
+  {
+    /// <summary>
+    /// A sheet: a solid of one planar face bounded by loops of curves, the first the outer one,
+    /// as Revit gives an analytical surface. For the host to build such geometry.
+    /// </summary>
+    public static Solid CreateSheetGeometry(IList<CurveLoop> loops)
+    {
+      return new Solid(new List<PlanarFace> { new PlanarFace(loops.Select(l => l.m_curves.ToList()).ToList()) });
+    }
+  }
+}

@@ -47,6 +47,8 @@ namespace Lib001Tests
       Assert.Equal(-4, GeometryHelper.calculateSignedAreaOf3DPlanarPolygon(square, -XYZ.BasisZ), 12);
       Assert.Equal(4, GeometryHelper.calculateSignedAreaOf3DPlanarPolygon(square.Concat(new[] { P(0, 0) }).ToList(), XYZ.BasisZ), 12);
       Assert.True(XYZ.BasisZ.IsAlmostEqualTo(GeometryHelper.calculateSurfaceNormal(square)));
+      Assert.True(P(1, 1, 5).IsAlmostEqualTo(GeometryHelper.calculateCenterOfGravityOfPolygon(square.Select(p => p + P(0, 0, 5)).ToList())));
+      Assert.True(P(1, 1).IsAlmostEqualTo(GeometryHelper.calculateCenterOfGravityOfPolygon(Enumerable.Reverse(square).ToList())));
 
       // An L-shaped polygon standing in the XZ plane: area 3, centroid (5/6, 0, 5/6).
       var upright = new List<XYZ> { P(0, 0, 0), P(2, 0, 0), P(2, 0, 1), P(1, 0, 1), P(1, 0, 2), P(0, 0, 2) };

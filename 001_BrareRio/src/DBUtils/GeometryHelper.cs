@@ -266,9 +266,12 @@ namespace BrareRio.DBUtils {
             Transform t = Transform.Identity;
             // Rotates the polygon into the XY plane so the 2D shoelace centroid formula applies.
             // The rotation axis would be zero if the normal were parallel to Z, which is why that
-            // case keeps the identity transform.
+            // case keeps the identity transform; a normal along -Z is turned over about X, so the
+            // polygon runs counter-clockwise like its positive signed area.
             if (!isParallel(normal, XYZ.BasisZ))
                 t = Transform.get_Rotation(XYZ.Zero, normal.CrossProduct(XYZ.BasisZ), normal.AngleTo(XYZ.BasisZ));
+            else if (normal.Z < 0)
+                t = Transform.get_Rotation(XYZ.Zero, XYZ.BasisX, Math.PI);
 
             List<XYZ> p2 = new List<XYZ>();
             foreach (XYZ pt in p) {
@@ -296,9 +299,9 @@ namespace BrareRio.DBUtils {
             cy /= (6 * signedArea);
 
 
-            // Z is set to 0 before mapping back. The polygon's actual rotated height is dropped,
-            // so the result is correct only for planes through the origin.
-            XYZ c = new XYZ(cx, cy, 0);
+            // Z is the rotated polygon's height, so the centre stays in the polygon's plane when
+            // it is mapped back.
+            XYZ c = new XYZ(cx, cy, p2[0].Z);
             c = t.Inverse.OfPoint(c);            
 
             return c;

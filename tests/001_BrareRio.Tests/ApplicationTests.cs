@@ -211,6 +211,7 @@ namespace Lib001Tests
       using (var key = Microsoft.Win32.Registry.LocalMachine.CreateSubKey(machineKey))
         key.SetValue("InstallDir", @"C:\BrareRio");
       var user = Microsoft.Win32.Registry.CurrentUser;
+      bool existed = user.OpenSubKey(@"Software\BrareRio") != null;
       var config = user.CreateSubKey(@"Software\BrareRio\2012\General\Konfiguration");
       var root = user.CreateSubKey(@"Software\BrareRio");
       object oldLanguage = config.GetValue("Language"), oldExperimental = root.GetValue("Experimental");
@@ -228,8 +229,12 @@ namespace Lib001Tests
       finally
       {
         Microsoft.Win32.Registry.LocalMachine.DeleteSubKeyTree(machineKey);
-        if (oldLanguage == null) config.DeleteValue("Language", false); else config.SetValue("Language", oldLanguage);
-        if (oldExperimental == null) root.DeleteValue("Experimental", false); else root.SetValue("Experimental", oldExperimental);
+        Action<Microsoft.Win32.RegistryKey, string, object> restore = (key, name, value) =>
+        {
+          if (value == null) key.DeleteValue(name, false); else key.SetValue(name, value);
+        };
+        if (!existed) user.DeleteSubKeyTree(@"Software\BrareRio");
+        else { restore(config, "Language", oldLanguage); restore(root, "Experimental", oldExperimental); }
       }
 
       Assert.Equal(IntPtr.Size == 8, lib001::BrareRio.CurrentProcess.Information.Is64Bit());

@@ -189,6 +189,8 @@ namespace BrareRio.Tests
       // A square standing in the plane x = 0 is turned flat and back.
       var standing = new List<XYZ> { new XYZ(0, 0, 0), new XYZ(0, 2, 0), new XYZ(0, 2, 2), new XYZ(0, 0, 2) };
       assertXYZ(0, 1, 1, GeometryHelper.calculateCenterOfGravityOfPolygon(standing));
+      // Raised to z = 5 and wound clockwise, the square keeps its centre in its own plane.
+      assertXYZ(1, 1, 5, GeometryHelper.calculateCenterOfGravityOfPolygon(Enumerable.Reverse(square).Select(p => p + new XYZ(0, 0, 5)).ToList()));
 
       // A half disc of radius 1 (about 1.56 as tessellated) is larger than the unit square.
       var halfDisc = curveArray(new Curve[] { m_app.Create.NewArc(XYZ.Zero, 1, 0, Math.PI, XYZ.BasisX, XYZ.BasisY), line(-1, 0, 1, 0) });

@@ -164,9 +164,12 @@ namespace BrareRio.DBUtils
 
       Transform t = Transform.Identity;
       // Rotates the polygon's normal onto +Z so a 2D formula can be used. When they are already
-      // parallel the cross product would be zero, so identity is kept.
+      // parallel the cross product would be zero, so identity is kept; a normal along -Z is turned
+      // over about X, so the polygon runs counter-clockwise like its positive signed area.
       if (!isParallel(normal, XYZ.BasisZ))
         t = Transform.get_Rotation(XYZ.Zero, normal.CrossProduct(XYZ.BasisZ), normal.AngleTo(XYZ.BasisZ));
+      else if (normal.Z < 0)
+        t = Transform.get_Rotation(XYZ.Zero, XYZ.BasisX, System.Math.PI);
 
       // Apply transform to points.
       var projPoints = new List<XYZ>();
@@ -190,14 +193,13 @@ namespace BrareRio.DBUtils
         y += (y_i + y_i1) * (x_i * y_i1 - x_i1 * y_i);
       }
 
-      // The sums carry the sign of the winding, and area carries the same sign, so the result is
-      // independent of the orientation.
+      // The rotated polygon runs counter-clockwise, so the sums and the area are both positive.
       x /= 6.0 * area;
       y /= 6.0 * area;
 
-      // Z is set to 0. This only holds if the rotated polygon lies in z = 0, meaning its plane
-      // passes through the origin; otherwise the back-transformed centre loses the plane's offset.
-      var center = new XYZ(x, y, 0);
+      // Z is the rotated polygon's height, so the centre stays in the polygon's plane when it is
+      // mapped back.
+      var center = new XYZ(x, y, projPoints[0].Z);
 
       // Apply inverse transformation to center (back transformation).
       center = t.Inverse.OfPoint(center);

@@ -73,7 +73,7 @@ namespace Autodesk.Revit.DB
     public BoundingBoxXYZ get_BoundingBox(View view)
     {
       BoundingBoxXYZ box;
-      if (view != null && m_boxes.TryGetValue(view.Id, out box)) return box;
+      if (view != null && m_boxes.TryGetValue(view.Id, out box)) return withLabel(view, box);
       if (m_geometry == null) return null;
       var faces = new List<PlanarFace>();
       var points = new List<XYZ>();

@@ -277,10 +277,10 @@ namespace BrareRio.BIMTools.Export2SOFiCAD
             string xmlFile = MainData.xmlFileName(m_exportFolder, Path.GetFileNameWithoutExtension(m_exportFileName));
             string dwgFile = m_exportFolder + "\\" + Path.GetFileNameWithoutExtension(m_exportFileName) + ".dwg";
             // XMLExists is true only when both the XML file and the DWG file are present. It
-            // selects eXREFOnly as the default mode, otherwise eMasterOnly.
+            // selects eXREFOnly as the default mode, otherwise eFull.
             m_bXMLExists = File.Exists(xmlFile) && File.Exists(dwgFile);
 
-            m_eExportType = m_bXMLExists ? ExportWithViewsForm.ExportType.eXREFOnly : ExportWithViewsForm.ExportType.eMasterOnly;
+            m_eExportType = m_bXMLExists ? ExportWithViewsForm.ExportType.eXREFOnly : ExportWithViewsForm.ExportType.eFull;
 
             m_fileVersion = new List<string>();
             m_enumFileVersion = new List<ACADVersion>();

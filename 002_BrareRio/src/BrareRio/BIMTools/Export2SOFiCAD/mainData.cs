@@ -108,7 +108,7 @@ namespace BrareRio.BIMTools.Export2SOFiCAD
             {
                 string folder = "";
 
-                RegistryKey baseKey = Registry.CurrentUser;
+                RegistryKey baseKey = Microsoft.Win32.Registry.CurrentUser;
                 RegistryKey mainKey = baseKey.OpenSubKey("Software\\Autodesk\\AutoCAD");
                 if (mainKey == null)
                 {
@@ -161,7 +161,7 @@ namespace BrareRio.BIMTools.Export2SOFiCAD
             {
                 string folder = "";
 
-                RegistryKey baseKey = Registry.LocalMachine;
+                RegistryKey baseKey = Microsoft.Win32.Registry.LocalMachine;
                 RegistryKey mainKey = baseKey.OpenSubKey("Software\\Microsoft\\Windows\\CurrentVersion\\App Paths");
                 // The 32-bit entry is tried first, and the x64 entry only if the first is missing.
                 RegistryKey subKey = mainKey.OpenSubKey("SOFiCAD182.ARX");

@@ -47,6 +47,7 @@ namespace BrareRio.BIMTools.Export2SOFiCAD
       this.labelLayerSettings = new System.Windows.Forms.Label();
       this.comboBoxLayersAndProperties = new System.Windows.Forms.ComboBox();
       this.labelLayersAndProperties = new System.Windows.Forms.Label();
+      this.button2 = new System.Windows.Forms.Button();
       this.groupBoxRange.SuspendLayout();
       this.Details.SuspendLayout();
       this.SuspendLayout();
@@ -259,12 +260,20 @@ namespace BrareRio.BIMTools.Export2SOFiCAD
       resources.ApplyResources(this.labelLayersAndProperties, "labelLayersAndProperties");
       this.labelLayersAndProperties.Name = "labelLayersAndProperties";
       // 
+      // button2
+      // 
+      resources.ApplyResources(this.button2, "button2");
+      this.button2.Name = "button2";
+      this.button2.UseVisualStyleBackColor = true;
+      this.button2.Click += new System.EventHandler(this.button2_Click);
+      // 
       // ExportWithViewsForm
       // 
       this.AcceptButton = this.buttonSave;
       resources.ApplyResources(this, "$this");
       this.AutoScaleMode = System.Windows.Forms.AutoScaleMode.Font;
       this.CancelButton = this.buttonCancel;
+      this.Controls.Add(this.button2);
       this.Controls.Add(this.Details);
       this.Controls.Add(this.groupBoxRange);
       this.Controls.Add(this.buttonCancel);
@@ -317,5 +326,6 @@ namespace BrareRio.BIMTools.Export2SOFiCAD
     private System.Windows.Forms.RadioButton radioButton1;
     private System.Windows.Forms.Button button1;
     private System.Windows.Forms.Label label1;
+    private System.Windows.Forms.Button button2;
   }
 }

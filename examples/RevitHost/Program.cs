@@ -31,6 +31,7 @@ namespace BrareRio.RevitHost
       }
       var app = new Autodesk.Revit.ApplicationServices.Application();
       var doc = new Document(app, Path.GetFullPath(args[0]));
+      Directory.CreateDirectory(Path.GetDirectoryName(doc.PathName));
       Categories cats = doc.Settings.Categories;
       doc.ProjectInformation.AddParameter(new InternalDefinition("Project Name"), doc.Title);
       double[] size = numbers(args[2]);

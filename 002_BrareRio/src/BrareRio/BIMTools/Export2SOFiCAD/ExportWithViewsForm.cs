@@ -166,6 +166,7 @@ namespace BrareRio.BIMTools.Export2SOFiCAD
                 ValidateExportFolder();
                 // selectedFormat is one-based, so format 1 maps to EnumFileVersion[0].
                 m_exportData.ExportFileVersion = m_exportData.EnumFileVersion[selectedFormat - 1];
+                comboBoxAcadFileFormat.SelectedIndex = selectedFormat - 1;
                 m_exportData.ExportFileName = Path.GetFileNameWithoutExtension(path);
                 m_exportData.ExportFolder = Path.GetDirectoryName(path);
                 m_eExportType = this.m_exportData.ExportType;

@@ -69,7 +69,7 @@ namespace Autodesk.Revit.DB
       return m_geometry.find(reference.m_stable);
     }
 
-    /// <summary>A box the host set for the view, or else the box of the element's geometry.</summary>
+    /// <summary>A box the host set for the view (with a viewer's label while shown), or else the box of the element's geometry.</summary>
     public BoundingBoxXYZ get_BoundingBox(View view)
     {
       BoundingBoxXYZ box;

@@ -69,11 +69,11 @@ namespace Autodesk.Revit.DB
       return m_geometry.find(reference.m_stable);
     }
 
-    /// <summary>A box the host set for the view, or else the box of the element's geometry.</summary>
+    /// <summary>A box the host set for the view (with a viewer's label while shown), or else the box of the element's geometry.</summary>
     public BoundingBoxXYZ get_BoundingBox(View view)
     {
       BoundingBoxXYZ box;
-      if (view != null && m_boxes.TryGetValue(view.Id, out box)) return box;
+      if (view != null && m_boxes.TryGetValue(view.Id, out box)) return withLabel(view, box);
       if (m_geometry == null) return null;
       var faces = new List<PlanarFace>();
       var points = new List<XYZ>();

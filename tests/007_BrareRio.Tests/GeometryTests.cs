@@ -357,7 +357,7 @@ namespace BrareRio.Tests
       {
         foreach (double z in new[] { 0.5, 0, 0.25 })
         {
-          slab.AnalyticalModel.Geometry = geometry(new Solid(curveLoops(new[] { loop(z, 0, 0, 4, 0, 4, 3, 0, 3) })));
+          slab.AnalyticalModel.Geometry = geometry(GeometryCreationUtilities.CreateSheetGeometry(curveLoops(new[] { loop(z, 0, 0, 4, 0, 4, 3, 0, 3) })));
           found.Add(Parameters.getAnalyticalProjectionTypeFromGeometry(slab, XYZ.BasisZ));
         }
       });

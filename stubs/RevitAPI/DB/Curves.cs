@@ -18,15 +18,7 @@ namespace Autodesk.Revit.DB
     public double Distance { get; set; }
   }
 
-  public partial class IntersectionResultArray : IEnumerable
-  {
-    private readonly List<IntersectionResult> m_items = new List<IntersectionResult>();
-    public int Size { get { return m_items.Count; } }
-    public bool IsEmpty { get { return m_items.Count == 0; } }
-    public IntersectionResult this[int i] { get { return m_items[i]; } }
-    public void Append(IntersectionResult r) { m_items.Add(r); }
-    public IEnumerator GetEnumerator() { return m_items.GetEnumerator(); }
-  }
+  public partial class IntersectionResultArray : APIArray<IntersectionResult> { }
 
   public abstract partial class Curve : GeometryObject
   {

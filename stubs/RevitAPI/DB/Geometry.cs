@@ -58,14 +58,9 @@ namespace Autodesk.Revit.DB
     internal virtual void collect(List<PlanarFace> faces, List<XYZ> points) { }
   }
 
-  public partial class GeometryObjectArray : IEnumerable
+  public partial class GeometryObjectArray : APIArray<GeometryObject>
   {
-    internal readonly List<GeometryObject> m_items;
-    internal GeometryObjectArray(IEnumerable<GeometryObject> items) { m_items = items.ToList(); }
-    public int Size { get { return m_items.Count; } }
-    public bool IsEmpty { get { return m_items.Count == 0; } }
-    public GeometryObject this[int i] { get { return m_items[i]; } }
-    public IEnumerator GetEnumerator() { return m_items.GetEnumerator(); }
+    internal GeometryObjectArray(IEnumerable<GeometryObject> items) { m_items.AddRange(items); }
   }
 
   public partial class GeometryElement : GeometryObject
@@ -133,34 +128,19 @@ namespace Autodesk.Revit.DB
     public XYZ Evaluate(double param) { return m_curve.Evaluate(param, true); }
   }
 
-  public partial class EdgeArray : IEnumerable
+  public partial class EdgeArray : APIArray<Edge>
   {
-    internal readonly List<Edge> m_items;
-    internal EdgeArray(IEnumerable<Edge> items) { m_items = items.ToList(); }
-    public int Size { get { return m_items.Count; } }
-    public bool IsEmpty { get { return m_items.Count == 0; } }
-    public Edge this[int i] { get { return m_items[i]; } }
-    public IEnumerator GetEnumerator() { return m_items.GetEnumerator(); }
+    internal EdgeArray(IEnumerable<Edge> items) { m_items.AddRange(items); }
   }
 
-  public partial class EdgeArrayArray : IEnumerable
+  public partial class EdgeArrayArray : APIArray<EdgeArray>
   {
-    internal readonly List<EdgeArray> m_items;
-    internal EdgeArrayArray(IEnumerable<EdgeArray> items) { m_items = items.ToList(); }
-    public int Size { get { return m_items.Count; } }
-    public bool IsEmpty { get { return m_items.Count == 0; } }
-    public EdgeArray this[int i] { get { return m_items[i]; } }
-    public IEnumerator GetEnumerator() { return m_items.GetEnumerator(); }
+    internal EdgeArrayArray(IEnumerable<EdgeArray> items) { m_items.AddRange(items); }
   }
 
-  public partial class FaceArray : IEnumerable
+  public partial class FaceArray : APIArray<Face>
   {
-    internal readonly List<Face> m_items;
-    internal FaceArray(IEnumerable<Face> items) { m_items = items.ToList(); }
-    public int Size { get { return m_items.Count; } }
-    public bool IsEmpty { get { return m_items.Count == 0; } }
-    public Face this[int i] { get { return m_items[i]; } }
-    public IEnumerator GetEnumerator() { return m_items.GetEnumerator(); }
+    internal FaceArray(IEnumerable<Face> items) { m_items.AddRange(items); }
   }
 
   public abstract partial class Face : GeometryObject

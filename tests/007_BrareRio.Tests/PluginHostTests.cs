@@ -123,7 +123,7 @@ namespace BrareRio.Tests
       var updater = new Updater("Positions");
       var doc = new Document(new Autodesk.Revit.ApplicationServices.Application());
 
-      updater.Execute(new UpdaterData(doc, new List<ElementId>(), new List<ElementId>(), new List<ElementId>()));
+      updater.Execute(new UpdaterData(doc));
 
       Assert.Same(doc, updater.Seen);
       Assert.Equal("Positions", updater.GetUpdaterName());

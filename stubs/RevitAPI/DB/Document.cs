@@ -160,9 +160,7 @@ namespace Autodesk.Revit.DB
     public Transaction(Document document, string name) { m_document = document; m_name = name; }
 
     public string GetName() { return m_name; }
-    public TransactionStatus GetStatus() { return m_status; }
     public bool HasStarted() { return m_status == TransactionStatus.Started; }
-    public bool HasEnded() { return m_status == TransactionStatus.Committed || m_status == TransactionStatus.RolledBack; }
 
     public TransactionStatus Start(string name) { m_name = name; return Start(); }
 

@@ -156,11 +156,7 @@ namespace Autodesk.Revit.DB
   public partial class ProjectInfo : Element { public ProjectInfo(Document document) : base(document) { } }
   public partial class Material : Element { public Material(Document document) : base(document) { } }
 
-  public partial class Level : Element
-  {
-    public Level(Document document) : base(document) { }
-    public double Elevation { get; set; }
-  }
+  public partial class Level : Element { public Level(Document document) : base(document) { } }
 
   public partial class HostObject : Element { public HostObject(Document document) : base(document) { } }
   public partial class Wall : HostObject { public Wall(Document document) : base(document) { } }
@@ -317,8 +313,6 @@ namespace Autodesk.Revit.DB
     public Element Element { get; }
     public Definition Definition { get; }
     public StorageType StorageType { get { return m_storageType; } }
-    public bool HasValue { get { return m_value != null; } }
-    public bool IsShared { get { return Definition is ExternalDefinition; } }
 
     public ElementId Id
     {

@@ -21,7 +21,6 @@ namespace Autodesk.Revit.DB.ExtensibleStorage
 
   public partial class Schema
   {
-    private static readonly Dictionary<Guid, Schema> s_registry = new Dictionary<Guid, Schema>();
     internal readonly List<Field> m_fields = new List<Field>();
 
     internal Schema(Guid guid) { GUID = guid; }
@@ -34,13 +33,6 @@ namespace Autodesk.Revit.DB.ExtensibleStorage
     public IList<Field> ListFields() { return m_fields.ToList(); }
     public Field GetField(string name) { return m_fields.FirstOrDefault(f => f.FieldName == name); }
 
-    public static Schema Lookup(Guid guid)
-    {
-      Schema s;
-      return s_registry.TryGetValue(guid, out s) ? s : null;
-    }
-
-    internal static void register(Schema s) { s_registry[s.GUID] = s; }
   }
 
   public partial class FieldBuilder
@@ -69,12 +61,8 @@ namespace Autodesk.Revit.DB.ExtensibleStorage
       return new FieldBuilder(f);
     }
 
-    /// <summary>Registers the schema for the session; building one with the same GUID again replaces it.</summary>
-    public Schema Finish()
-    {
-      Schema.register(m_schema);
-      return m_schema;
-    }
+    /// <summary>Building a schema with the same GUID again gives an equal one, whose entities are the same.</summary>
+    public Schema Finish() { return m_schema; }
   }
 
   /// <summary>The values of a schema's fields; an entity made without a schema is not valid.</summary>

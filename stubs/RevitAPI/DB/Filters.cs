@@ -171,14 +171,10 @@ namespace Autodesk.Revit.DB
     }
 
     public FilteredElementCollector WhereElementIsNotElementType() { m_filters.Add(e => !(e is ElementType)); return this; }
-    public FilteredElementCollector WhereElementIsElementType() { m_filters.Add(e => e is ElementType); return this; }
 
     private IEnumerable<Element> passing() { return m_document.Elements.Where(e => m_filters.All(f => f(e))).ToList(); }
 
     public IList<Element> ToElements() { return passing().ToList(); }
-    public ICollection<ElementId> ToElementIds() { return passing().Select(e => e.Id).ToList(); }
-    public Element FirstElement() { return passing().FirstOrDefault(); }
-    public int GetElementCount() { return passing().Count(); }
     public FilteredElementIterator GetElementIterator() { return new FilteredElementIterator(passing().ToList()); }
     public IEnumerator<Element> GetEnumerator() { return passing().GetEnumerator(); }
     IEnumerator IEnumerable.GetEnumerator() { return GetEnumerator(); }

@@ -299,7 +299,6 @@ namespace Autodesk.Revit.DB
 
     public FaceArray Faces { get { return new FaceArray(m_faces); } }
     public EdgeArray Edges { get { return new EdgeArray(m_edges); } }
-    public double SurfaceArea { get { return m_faces.Sum(f => f.Area); } }
 
     /// <summary>Divergence theorem over the planar faces; a sheet, whose edges are not all shared by two faces, has none.</summary>
     public double Volume

@@ -16,10 +16,8 @@ namespace Autodesk.Revit.DB
 
   public partial class UpdaterId
   {
-    private readonly AddInId m_addInId;
     private readonly Guid m_guid;
-    public UpdaterId(AddInId addInId, Guid updaterGuid) { m_addInId = addInId; m_guid = updaterGuid; }
-    public AddInId GetAddInId() { return m_addInId; }
+    public UpdaterId(AddInId addInId, Guid updaterGuid) { m_guid = updaterGuid; }
     public Guid GetGUID() { return m_guid; }
   }
 
@@ -27,20 +25,10 @@ namespace Autodesk.Revit.DB
   public partial class UpdaterData
   {
     private readonly Document m_document;
-    private readonly ICollection<ElementId> m_added, m_modified, m_deleted;
 
-    public UpdaterData(Document document, ICollection<ElementId> added, ICollection<ElementId> modified, ICollection<ElementId> deleted)
-    {
-      m_document = document;
-      m_added = added;
-      m_modified = modified;
-      m_deleted = deleted;
-    }
+    public UpdaterData(Document document) { m_document = document; }
 
     public Document GetDocument() { return m_document; }
-    public ICollection<ElementId> GetAddedElementIds() { return m_added; }
-    public ICollection<ElementId> GetModifiedElementIds() { return m_modified; }
-    public ICollection<ElementId> GetDeletedElementIds() { return m_deleted; }
   }
 
   public interface IUpdater

@@ -39,23 +39,17 @@ namespace Autodesk.Revit.UI
   {
     public ExternalCommandData(UIApplication application) { Application = application; }
     public UIApplication Application { get; }
-    public IDictionary<string, string> JournalData { get; } = new Dictionary<string, string>();
   }
 
   public partial class UIControlledApplication
   {
     public UIControlledApplication(Autodesk.Revit.ApplicationServices.Application application) { m_application = application; }
     private readonly Autodesk.Revit.ApplicationServices.Application m_application;
-    internal readonly List<RibbonPanel> m_panels = new List<RibbonPanel>();
 
     public RibbonPanel CreateRibbonPanel(string panelName)
     {
-      var panel = new RibbonPanel(panelName);
-      m_panels.Add(panel);
-      return panel;
+      return new RibbonPanel(panelName);
     }
-
-    public List<RibbonPanel> GetRibbonPanels() { return new List<RibbonPanel>(m_panels); }
   }
 
   public partial class RibbonPanel
@@ -91,7 +85,6 @@ namespace Autodesk.Revit.UI
     public string Text { get; set; }
     public string AssemblyName { get; set; }
     public string ClassName { get; set; }
-    public string ToolTip { get; set; }
   }
 
   public abstract partial class RibbonItem

@@ -58,20 +58,4 @@ namespace Autodesk.Revit.DB.Events
     public ProgressChangedEventArgs(string caption, int position) { Caption = caption; Position = position; }
     public string Caption { get; }
     public int Position { get; }
-  }
-
-  /// <summary>A handler of a pre-event may cancel what is about to happen.</summary>
-  public partial class DocumentSavingEventArgs
-  {
-    private bool m_cancelled;
-    public void Cancel() { m_cancelled = true; }
-    public bool IsCancelled() { return m_cancelled; }
-  }
-
-  public partial class DocumentSavingAsEventArgs
-  {
-    private bool m_cancelled;
-    public void Cancel() { m_cancelled = true; }
-    public bool IsCancelled() { return m_cancelled; }
-  }
-}
+  }}

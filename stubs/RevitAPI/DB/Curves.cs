@@ -73,6 +73,15 @@ namespace Autodesk.Revit.DB
       return new List<XYZ> { get_EndPoint(0), get_EndPoint(1) };
     }
 
+    /// <summary>Points at most 10 degrees of parameter apart, for curves whose parameter is an angle.</summary>
+    protected IList<XYZ> tessellateByAngle()
+    {
+      int n = Math.Max(2, (int)Math.Ceiling((m_t1 - m_t0) / (Math.PI / 18)));
+      var pts = new List<XYZ>();
+      for (int i = 0; i <= n; i++) pts.Add(at(m_t0 + (m_t1 - m_t0) * i / n));
+      return pts;
+    }
+
     /// <summary>The raw parameter of the point of this curve (with its bounds) nearest to p.</summary>
     internal double clampedNearest(XYZ p)
     {
@@ -219,13 +228,7 @@ namespace Autodesk.Revit.DB
     internal override double parameterOf(XYZ p) { return angleOf(p); }
     protected override double ApproximateLength { get { return Radius * (m_t1 - m_t0); } }
 
-    public override IList<XYZ> Tessellate()
-    {
-      int n = Math.Max(2, (int)Math.Ceiling((m_t1 - m_t0) / (Math.PI / 18)));
-      var pts = new List<XYZ>();
-      for (int i = 0; i <= n; i++) pts.Add(at(m_t0 + (m_t1 - m_t0) * i / n));
-      return pts;
-    }
+    public override IList<XYZ> Tessellate() { return tessellateByAngle(); }
 
     public override Curve get_Transformed(Transform t)
     {

@@ -78,7 +78,11 @@ namespace Autodesk.Revit.DB
       var faces = new List<PlanarFace>();
       var points = new List<XYZ>();
       m_geometry.collect(faces, points);
-      if (points.Count == 0) return null;
+      return points.Count == 0 ? null : boxAround(points);
+    }
+
+    private static BoundingBoxXYZ boxAround(IList<XYZ> points)
+    {
       return new BoundingBoxXYZ
       {
         Min = new XYZ(points.Min(p => p.X), points.Min(p => p.Y), points.Min(p => p.Z)),
@@ -125,6 +129,12 @@ namespace Autodesk.Revit.DB
 
     public Parameter get_Parameter(string name) { return Parameters.m_items.FirstOrDefault(p => p.Definition.Name == name); }
     public Parameter get_Parameter(Definition definition) { return Parameters.m_items.FirstOrDefault(p => p.Definition == definition); }
+
+    /// <summary>The parameter of the shared parameter with that GUID, or null.</summary>
+    public Parameter get_Parameter(Guid guid)
+    {
+      return Parameters.m_items.FirstOrDefault(p => p.Definition is ExternalDefinition && ((ExternalDefinition)p.Definition).GUID == guid);
+    }
 
     internal Parameter parameterById(ElementId id) { return Parameters.m_items.FirstOrDefault(p => p.Id == id); }
 

@@ -18,12 +18,21 @@ namespace Autodesk.Revit.DB.Events
     public Document Document { get { return m_document; } }
   }
 
-  public partial class DocumentSavingEventArgs : DocumentEventArgs { public DocumentSavingEventArgs(Document document) : base(document) { } }
+  /// <summary>A handler of a pre-event may cancel what is about to happen.</summary>
+  public abstract partial class RevitAPIPreDocEventArgs : DocumentEventArgs
+  {
+    private bool m_cancelled;
+    protected RevitAPIPreDocEventArgs(Document document) : base(document) { }
+    public void Cancel() { m_cancelled = true; }
+    public bool IsCancelled() { return m_cancelled; }
+  }
+
+  public partial class DocumentSavingEventArgs : RevitAPIPreDocEventArgs { public DocumentSavingEventArgs(Document document) : base(document) { } }
   public partial class DocumentSavedEventArgs : DocumentEventArgs { public DocumentSavedEventArgs(Document document) : base(document) { } }
   public partial class DocumentClosingEventArgs : DocumentEventArgs { public DocumentClosingEventArgs(Document document) : base(document) { } }
   public partial class DocumentOpenedEventArgs : DocumentEventArgs { public DocumentOpenedEventArgs(Document document) : base(document) { } }
 
-  public partial class DocumentSavingAsEventArgs : DocumentEventArgs
+  public partial class DocumentSavingAsEventArgs : RevitAPIPreDocEventArgs
   {
     public DocumentSavingAsEventArgs(Document document, string pathName) : base(document) { PathName = pathName; }
     public string PathName { get; }

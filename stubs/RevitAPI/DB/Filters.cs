@@ -57,48 +57,60 @@ namespace Autodesk.Revit.DB
   public partial class FilterNumericGreater : FilterNumericRuleEvaluator { internal override bool evaluate(int s) { return s > 0; } }
   public partial class FilterNumericGreaterOrEqual : FilterNumericRuleEvaluator { internal override bool evaluate(int s) { return s >= 0; } }
 
-  public partial class FilterIntegerRule : FilterRule
+  /// <summary>Compares a parameter of the rule's storage type with the rule's value.</summary>
+  public abstract partial class FilterNumericValueRule : FilterRule
   {
     private readonly ParameterValueProvider m_provider;
     private readonly FilterNumericRuleEvaluator m_evaluator;
-    private readonly int m_value;
+    private readonly StorageType m_storageType;
 
-    public FilterIntegerRule(ParameterValueProvider valueProvider, FilterNumericRuleEvaluator evaluator, int ruleValue)
+    protected FilterNumericValueRule(ParameterValueProvider valueProvider, FilterNumericRuleEvaluator evaluator, StorageType storageType)
     {
       m_provider = valueProvider;
       m_evaluator = evaluator;
-      m_value = ruleValue;
+      m_storageType = storageType;
     }
+
+    /// <summary>Negative, zero or positive as the parameter's value is below, at or above the rule's.</summary>
+    protected abstract int compare(Parameter p);
 
     public override bool ElementPasses(Element element)
     {
       Parameter p = m_provider.parameterOf(element);
-      if (p == null || p.StorageType != StorageType.Integer) return false;
-      return m_evaluator.evaluate(p.AsInteger().CompareTo(m_value));
+      if (p == null || p.StorageType != m_storageType) return false;
+      return m_evaluator.evaluate(compare(p));
     }
   }
 
-  public partial class FilterDoubleRule : FilterRule
+  public partial class FilterIntegerRule : FilterNumericValueRule
   {
-    private readonly ParameterValueProvider m_provider;
-    private readonly FilterNumericRuleEvaluator m_evaluator;
+    private readonly int m_value;
+
+    public FilterIntegerRule(ParameterValueProvider valueProvider, FilterNumericRuleEvaluator evaluator, int ruleValue)
+      : base(valueProvider, evaluator, StorageType.Integer)
+    {
+      m_value = ruleValue;
+    }
+
+    protected override int compare(Parameter p) { return p.AsInteger().CompareTo(m_value); }
+  }
+
+  public partial class FilterDoubleRule : FilterNumericValueRule
+  {
     private readonly double m_value, m_epsilon;
 
     public FilterDoubleRule(ParameterValueProvider valueProvider, FilterNumericRuleEvaluator evaluator, double ruleValue, double epsilon)
+      : base(valueProvider, evaluator, StorageType.Double)
     {
-      m_provider = valueProvider;
-      m_evaluator = evaluator;
       m_value = ruleValue;
       m_epsilon = epsilon;
     }
 
     /// <summary>Values within epsilon of the rule's value count as equal.</summary>
-    public override bool ElementPasses(Element element)
+    protected override int compare(Parameter p)
     {
-      Parameter p = m_provider.parameterOf(element);
-      if (p == null || p.StorageType != StorageType.Double) return false;
       double d = p.AsDouble() - m_value;
-      return m_evaluator.evaluate(Math.Abs(d) <= m_epsilon ? 0 : Math.Sign(d));
+      return Math.Abs(d) <= m_epsilon ? 0 : Math.Sign(d);
     }
   }
 

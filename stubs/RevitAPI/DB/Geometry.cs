@@ -9,6 +9,12 @@ using System.Linq;
 namespace Autodesk.Revit.DB
 {
   public enum DetailLevels { Coarse, Medium, Fine, Undefined }
+
+  /// <summary>Later versions name the detail levels ViewDetailLevel; both set Options.DetailLevel.</summary>
+  public static partial class ViewDetailLevel
+  {
+    public const DetailLevels Fine = DetailLevels.Fine;
+  }
   public enum ElementReferenceType { REFERENCE_TYPE_NONE, REFERENCE_TYPE_LINEAR, REFERENCE_TYPE_SURFACE, REFERENCE_TYPE_FOREIGN, REFERENCE_TYPE_INSTANCE, REFERENCE_TYPE_CUT_EDGE, REFERENCE_TYPE_MESH }
 
   public partial class Options

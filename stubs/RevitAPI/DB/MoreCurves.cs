@@ -69,13 +69,7 @@ namespace Autodesk.Revit.DB
       }
     }
 
-    public override IList<XYZ> Tessellate()
-    {
-      int n = Math.Max(2, (int)Math.Ceiling((m_t1 - m_t0) / (Math.PI / 18)));
-      var pts = new List<XYZ>();
-      for (int i = 0; i <= n; i++) pts.Add(at(m_t0 + (m_t1 - m_t0) * i / n));
-      return pts;
-    }
+    public override IList<XYZ> Tessellate() { return tessellateByAngle(); }
 
     public override Curve get_Transformed(Transform t)
     {

@@ -2,7 +2,6 @@
 // with labels), category visibility in a view, and the DWG export, which writes a small plain file
 // that names the views and the options and makes no drawing. Written from the project's calls; the
 // setters are how a host (a test or example) lays out a sheet.
-using System;
 using System.Collections.Generic;
 using System.Linq;
 
@@ -72,11 +71,7 @@ namespace Autodesk.Revit.DB
     {
       if (LabelBox == null || view.Id != OwnerViewId || !view.getVisibility(Document.Settings.Categories[BuiltInCategory.OST_ViewportLabel]))
         return box;
-      return new BoundingBoxXYZ
-      {
-        Min = new XYZ(Math.Min(box.Min.X, LabelBox.Min.X), Math.Min(box.Min.Y, LabelBox.Min.Y), Math.Min(box.Min.Z, LabelBox.Min.Z)),
-        Max = new XYZ(Math.Max(box.Max.X, LabelBox.Max.X), Math.Max(box.Max.Y, LabelBox.Max.Y), Math.Max(box.Max.Z, LabelBox.Max.Z))
-      };
+      return boxAround(new[] { box.Min, box.Max, LabelBox.Min, LabelBox.Max });
     }
   }
 

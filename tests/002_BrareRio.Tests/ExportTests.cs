@@ -74,7 +74,7 @@ namespace BrareRio.Tests
       Assert.True(full);
       Assert.False(xrefEnabled);
       Assert.False(templateEnabled);
-      Assert.Equal("Scaling depending on printing size", lineScaling);
+      Assert.Equal("LT_SCALE_3", lineScaling);
       Assert.Equal(new[] { "Tower_A1_01.log", "Tower_A1_01.xml", "Tower_A1_01_Plan.dwg", "Tower_A1_01_Section 1_North_ West.dwg" }, Files(folder));
       string[] dwg = File.ReadAllLines(Path.Combine(folder, "Tower_A1_01_Plan.dwg"));
       Assert.Contains("View: Plan (" + sheet.PlacedViews[0].Id + ")", dwg);

@@ -334,6 +334,33 @@ namespace BrareRio.Tests
       assertXYZ(0, 1, 0, lines[12].Direction);
     }
 
+    [Fact]
+    public void OrientedBoxOffTheOriginTurnsAboutItsCentre()
+    {
+      var box = new BoundingBox(new BoundingBoxXYZ { Min = new XYZ(1, 2, 0), Max = new XYZ(5, 4, 1) });
+      Assert.Equal(new[] { new XYZ(1, 2, 0), new XYZ(1, 2, 1), new XYZ(1, 4, 1), new XYZ(1, 4, 0), new XYZ(5, 4, 0), new XYZ(5, 4, 1), new XYZ(5, 2, 1), new XYZ(5, 2, 0) },
+        box.getCornerPoints(true), new XYZComparer());
+      box.rotate(XYZ.BasisZ, Math.PI / 6);
+      // The corners of box coordinates (-+2, -+1, -+0.5), turned 30 degrees about the centre (3, 3, 0.5).
+      Assert.Equal(new[] { new XYZ(1.767949, 1.133975, 0), new XYZ(1.767949, 1.133975, 1), new XYZ(0.767949, 2.866025, 1), new XYZ(0.767949, 2.866025, 0),
+        new XYZ(4.232051, 4.866025, 0), new XYZ(4.232051, 4.866025, 1), new XYZ(5.232051, 3.133975, 1), new XYZ(5.232051, 3.133975, 0) },
+        box.getCornerPoints(true), new XYZComparer());
+
+      var transaction = new Transaction(m_doc);
+      box.draw(new Creator(new UIApplication(m_app) { ActiveUIDocument = new UIDocument(m_doc) }, transaction));
+      transaction.Commit();
+      List<Line> lines = new FilteredElementCollector(m_doc).OfClass(typeof(ModelCurve)).Cast<ModelCurve>().Select(m => (Line)m.GeometryCurve).ToList();
+      Assert.Equal(new[] { 1.0, 1, 1, 1, 2, 2, 2, 2, 4, 4, 4, 4 }, lines.Take(12).Select(l => Math.Round(l.Length, 9)).OrderBy(x => x));
+      Assert.Equal(15, lines.Count);
+      Assert.All(lines.Skip(12), l => assertXYZ(3, 3, 0.5, l.get_EndPoint(0)));
+    }
+
+    class XYZComparer : IEqualityComparer<XYZ>
+    {
+      public bool Equals(XYZ a, XYZ b) { return a.IsAlmostEqualTo(b, 1e-6); }
+      public int GetHashCode(XYZ p) { return 0; }
+    }
+
     class Tolerance : IEqualityComparer<double>
     {
       public bool Equals(double a, double b) { return Math.Abs(a - b) < 1e-9; }

@@ -99,7 +99,7 @@ namespace BrareRio.DBUtils
       }
       catch { return; }
 
-      XYZ origin = inv.OfPoint( getCenterPoint() );
+      XYZ origin = getCenterPoint();
       // Axis markers are one, two and three tenths of the box diagonal long, which tells X, Y and
       // Z apart.
       double s = m_box.Max.DistanceTo(m_box.Min) / 10;
@@ -111,14 +111,7 @@ namespace BrareRio.DBUtils
 
     public IList<XYZ> getCornerPoints(bool modelCoordinates)
     {
-      XYZ p0, p1;
-      if (modelCoordinates)
-        getMinMaxInModelCoordinates(out p0, out p1);
-      else
-      {
-        p0 = m_box.Min;
-        p1 = m_box.Max;
-      }
+      XYZ p0 = m_box.Min, p1 = m_box.Max;
 
       List<XYZ> result = new List<XYZ>();
       // Order is min, then around the min-X face, then max, then around the max-X face; draw
@@ -131,7 +124,7 @@ namespace BrareRio.DBUtils
       result.Add(p1);
       XYZ p6 = new XYZ(p1.X, p0.Y, p1.Z); result.Add(p6);
       XYZ p7 = new XYZ(p1.X, p0.Y, p0.Z); result.Add(p7);
-      return result;
+      return modelCoordinates ? result.Select(p => m_box.Transform.OfPoint(p)).ToList() : result;
     }
 
     private XYZ getCenterPoint()
@@ -148,17 +141,8 @@ namespace BrareRio.DBUtils
 
     private void getMinMaxInModelCoordinates(out XYZ min, out XYZ max)
     {
-      min = XYZ.Zero;
-      max = XYZ.Zero;
-
-      Transform xform;
-      try {
-        xform = m_box.Transform.Inverse;
-        xform.Origin = XYZ.Zero;
-      }
-      catch { return; }
-      min = m_box.Transform.Origin + xform.OfPoint(m_box.Min);
-      max = m_box.Transform.Origin + xform.OfPoint(m_box.Max);
+      min = m_box.Transform.OfPoint(m_box.Min);
+      max = m_box.Transform.OfPoint(m_box.Max);
     }
 
     private void getMinMaxForTightlyFitRotation(Transform xform, out XYZ min, out XYZ max)

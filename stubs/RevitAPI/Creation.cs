@@ -28,8 +28,6 @@ namespace Autodesk.Revit.Creation
       return new Arc(center, radius, startAngle, endAngle, xAxis, yAxis);
     }
 
-    public Plane NewPlane(XYZ normal, XYZ origin) { return new Plane(normal, origin); }
-
     /// <summary>The plane through origin spanned by xVec and yVec.</summary>
     public Plane NewPlane(XYZ xVec, XYZ yVec, XYZ origin)
     {

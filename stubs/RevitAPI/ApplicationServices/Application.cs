@@ -28,8 +28,6 @@ namespace Autodesk.Revit.DB
   public partial class DocumentSet : IEnumerable
   {
     internal readonly List<Document> m_items = new List<Document>();
-    public int Size { get { return m_items.Count; } }
-    public bool IsEmpty { get { return m_items.Count == 0; } }
     public IEnumerator GetEnumerator() { return m_items.ToList().GetEnumerator(); }
   }
 }

@@ -55,7 +55,6 @@ namespace Autodesk.Revit.DB.Events
   /// <summary>A step of a long operation, such as loading a file.</summary>
   public partial class ProgressChangedEventArgs : RevitAPIEventArgs
   {
-    public ProgressChangedEventArgs(string caption, int position) { Caption = caption; Position = position; }
+    public ProgressChangedEventArgs(string caption, int position) { Caption = caption; }
     public string Caption { get; }
-    public int Position { get; }
   }}

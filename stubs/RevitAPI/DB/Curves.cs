@@ -92,12 +92,6 @@ namespace Autodesk.Revit.DB
 
     public double Distance(XYZ point) { return point.DistanceTo(at(clampedNearest(point))); }
 
-    public IntersectionResult Project(XYZ point)
-    {
-      double t = clampedNearest(point);
-      return new IntersectionResult { Parameter = t, XYZPoint = at(t), Distance = point.DistanceTo(at(t)) };
-    }
-
     /// <summary>The raw parameter of a point known to lie on the curve.</summary>
     internal virtual double parameterOf(XYZ p) { return nearest(p); }
 
@@ -109,12 +103,6 @@ namespace Autodesk.Revit.DB
     internal bool contains(XYZ p)
     {
       return p.DistanceTo(at(nearest(p))) < 1e-7 && inRange(parameterOf(p));
-    }
-
-    public SetComparisonResult Intersect(Curve curve)
-    {
-      IntersectionResultArray results;
-      return Intersect(curve, out results);
     }
 
     /// <summary>

@@ -1,7 +1,6 @@
 // Stand-in for Revit's API (Autodesk.Revit.DB): a document that keeps its elements, views,
 // parameter bindings and transactions in memory. Written from the project's calls.
 using System;
-using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
 
@@ -36,7 +35,6 @@ namespace Autodesk.Revit.DB
     }
     private string m_title = "Project1";
     public bool IsFamilyDocument { get; }
-    public bool IsModified { get; internal set; }
     public View ActiveView { get; set; }
     public ProjectInfo ProjectInformation { get; }
     public Settings Settings { get; } = new Settings();
@@ -57,7 +55,6 @@ namespace Autodesk.Revit.DB
       if (m_transaction == null)
         throw new Autodesk.Revit.Exceptions.ModificationOutsideTransactionException("Attempt to modify the model outside of transaction.");
       m_undo.Add(undo);
-      IsModified = true;
     }
 
     /// <summary>Adds an element made by a command, so that a rollback takes it out again.</summary>
@@ -76,15 +73,6 @@ namespace Autodesk.Revit.DB
 
     public Element GetElement(ElementId id) { return get_Element(id); }
     public Element GetElement(Reference reference) { return reference == null ? null : get_Element(reference.ElementId); }
-
-    public ICollection<ElementId> Delete(ElementId id)
-    {
-      Element e = get_Element(id);
-      if (e == null) throw new Autodesk.Revit.Exceptions.ArgumentException("The element does not exist.");
-      change(() => m_elements[id.IntegerValue] = e);
-      m_elements.Remove(id.IntegerValue);
-      return new List<ElementId> { id };
-    }
 
     /// <summary>Takes the document out of the session.</summary>
     public bool Close(bool saveModified)
@@ -159,7 +147,6 @@ namespace Autodesk.Revit.DB
     public Transaction(Document document) : this(document, "") { }
     public Transaction(Document document, string name) { m_document = document; m_name = name; }
 
-    public string GetName() { return m_name; }
     public bool HasStarted() { return m_status == TransactionStatus.Started; }
 
     public TransactionStatus Start(string name) { m_name = name; return Start(); }
@@ -213,13 +200,12 @@ namespace Autodesk.Revit.DB
   public partial class InstanceBinding : ElementBinding { public InstanceBinding(CategorySet categories) : base(categories) { } }
 
   /// <summary>The project parameters: definitions bound to categories.</summary>
-  public partial class BindingMap : IEnumerable
+  public partial class BindingMap
   {
     private readonly Document m_document;
     private readonly List<KeyValuePair<Definition, Binding>> m_items = new List<KeyValuePair<Definition, Binding>>();
     internal BindingMap(Document document) { m_document = document; }
 
-    public int Size { get { return m_items.Count; } }
     public bool Contains(Definition key) { return m_items.Any(i => i.Key.Equals(key)); }
 
     public bool Insert(Definition key, Binding item) { return Insert(key, item, BuiltInParameterGroup.PG_DATA); }
@@ -251,7 +237,6 @@ namespace Autodesk.Revit.DB
     }
 
     public DefinitionBindingMapIterator ForwardIterator() { return new DefinitionBindingMapIterator(m_items.ToList()); }
-    public IEnumerator GetEnumerator() { return m_items.Select(i => i.Value).GetEnumerator(); }
   }
 
   public partial class DefinitionBindingMapIterator
@@ -260,16 +245,14 @@ namespace Autodesk.Revit.DB
     private int m_index = -1;
     internal DefinitionBindingMapIterator(List<KeyValuePair<Definition, Binding>> items) { m_items = items; }
     public bool MoveNext() { return ++m_index < m_items.Count; }
-    public void Reset() { m_index = -1; }
     public Definition Key { get { return m_items[m_index].Key; } }
-    public object Current { get { return m_items[m_index].Value; } }
   }
 
   public partial class View : Element
   {
     public View(Document document) : base(document) { }
     public bool IsTemplate { get; set; }
-    public string ViewName { get { return Name; } set { Name = value; } }
+    public string ViewName { get { return Name; } }
     /// <summary>The elements that the view shows, which a collector on the view yields.</summary>
     public HashSet<ElementId> ShownElements { get; } = new HashSet<ElementId>();
   }

@@ -10,11 +10,9 @@ using Autodesk.Revit.DB.Structure;
 
 namespace Autodesk.Revit.DB
 {
-  public partial class ElementId : IComparable<ElementId>
+  public partial class ElementId
   {
     public ElementId(int id) { IntegerValue = id; }
-    public ElementId(BuiltInParameter id) : this((int)id) { }
-    public ElementId(BuiltInCategory id) : this((int)id) { }
     public int IntegerValue { get; }
     public static ElementId InvalidElementId { get { return new ElementId(-1); } }
 
@@ -22,7 +20,6 @@ namespace Autodesk.Revit.DB
     public static bool operator !=(ElementId a, ElementId b) { return !(a == b); }
     public override bool Equals(object obj) { return obj is ElementId && ((ElementId)obj).IntegerValue == IntegerValue; }
     public override int GetHashCode() { return IntegerValue; }
-    public int CompareTo(ElementId other) { return IntegerValue.CompareTo(other.IntegerValue); }
     public override string ToString() { return IntegerValue.ToString(); }
   }
 
@@ -215,7 +212,6 @@ namespace Autodesk.Revit.DB
   public partial class FamilyInstance : Element
   {
     public FamilyInstance(Document document) : base(document) { }
-    public FamilySymbol Symbol { get; set; }
 
     /// <summary>The symbol's own geometry, before any cut or join in the project.</summary>
     public GeometryElement OriginalGeometry { get; set; }
@@ -256,7 +252,7 @@ namespace Autodesk.Revit.DB
     public Material Material { get; set; }
   }
 
-  public partial class Categories : IEnumerable
+  public partial class Categories
   {
     private readonly Dictionary<BuiltInCategory, Category> m_items = new Dictionary<BuiltInCategory, Category>();
 
@@ -270,14 +266,6 @@ namespace Autodesk.Revit.DB
         return c;
       }
     }
-
-    public Category this[string name]
-    {
-      get { return m_items.Values.FirstOrDefault(c => c.Name == name); }
-    }
-
-    public int Size { get { return m_items.Count; } }
-    public IEnumerator GetEnumerator() { return m_items.Values.GetEnumerator(); }
   }
 
   public partial class Settings
@@ -366,9 +354,7 @@ namespace Autodesk.Revit.DB
     }
 
     public bool Set(int value) { return set(StorageType.Integer, value); }
-    public bool Set(double value) { return set(StorageType.Double, value); }
     public bool Set(string value) { return set(StorageType.String, value); }
-    public bool Set(ElementId value) { return set(StorageType.ElementId, value); }
 
     /// <summary>A value of another storage type is refused; a change is undone by a rollback.</summary>
     private bool set(StorageType type, object value)
@@ -385,8 +371,6 @@ namespace Autodesk.Revit.DB
   {
     internal readonly List<Parameter> m_items;
     internal ParameterSet(List<Parameter> items) { m_items = items; }
-    public int Size { get { return m_items.Count; } }
-    public bool IsEmpty { get { return m_items.Count == 0; } }
     public IEnumerator GetEnumerator() { return m_items.GetEnumerator(); }
   }
 
@@ -403,7 +387,6 @@ namespace Autodesk.Revit.DB
       m_items.Add(item);
       return true;
     }
-    public bool Erase(T item) { return m_items.Remove(item); }
     public void Clear() { m_items.Clear(); }
     public IEnumerator GetEnumerator() { return m_items.GetEnumerator(); }
   }
@@ -423,7 +406,6 @@ namespace Autodesk.Revit.DB
     private int m_index = -1;
     internal ViewSetIterator(List<View> items) { m_items = items; }
     public bool MoveNext() { return ++m_index < m_items.Count; }
-    public void Reset() { m_index = -1; }
     public object Current { get { return m_items[m_index]; } }
   }
 

@@ -5,7 +5,6 @@ namespace Autodesk.Revit.DB
 
   public enum BuiltInCategory
   {
-    INVALID = -1,
     OST_ProjectInformation = -2003101,
     OST_Views = -2000279,
     OST_Sheets = -2003100,
@@ -13,14 +12,7 @@ namespace Autodesk.Revit.DB
     OST_ViewportLabel = -2000515,
     OST_Walls = -2000011,
     OST_Floors = -2000032,
-    OST_StructuralColumns = -2001330,
-    OST_StructuralFraming = -2001320,
-    OST_GenericModel = -2000151,
-    OST_Materials = -2000700,
-    OST_Levels = -2000240,
     OST_Lines = -2000051,
-    OST_AreaLoads = -2005250,
-    OST_LoadCases = -2005200,
   }
 
   public enum BuiltInParameter
@@ -61,15 +53,15 @@ namespace Autodesk.Revit.DB
   }
 
   public enum ACADVersion { Default, R2000, R2004, R2007, R2010 }
-  public enum ExportUnit { Default, Inch, Foot, Millimeter, Centimeter, Meter }
+  public enum ExportUnit { Default, Millimeter, Centimeter, Meter }
   public enum LineScaling { ViewScale, ModelSpace, PaperSpace }
   public enum PropOverrideMode { ByEntity, ByLayer, NewLayer }
-  public enum SolidGeometry { Polymesh, ACIS }
+  public enum SolidGeometry { Polymesh }
 
-  public enum MaterialFunctionAssignment { None, Structure, Substrate, Insulation, Finish1, Finish2, Membrane, StructuralDeck }
+  public enum MaterialFunctionAssignment { Structure, Finish1 }
 }
 
 namespace Autodesk.Revit.ApplicationServices
 {
-  public enum LanguageType { Unknown = -1, English_USA = 0, German, French, Italian, Spanish }
+  public enum LanguageType { Unknown = -1, English_USA = 0, German, French }
 }

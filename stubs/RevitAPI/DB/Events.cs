@@ -40,8 +40,7 @@ namespace Autodesk.Revit.DB.Events
 
   public partial class DocumentSavedAsEventArgs : DocumentEventArgs
   {
-    public DocumentSavedAsEventArgs(Document document, string originalPath) : base(document) { OriginalPath = originalPath; }
-    public string OriginalPath { get; }
+    public DocumentSavedAsEventArgs(Document document, string originalPath) : base(document) { }
   }
 
   /// <summary>The document is gone; only its id is left.</summary>

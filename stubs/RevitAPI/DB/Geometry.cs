@@ -131,7 +131,6 @@ namespace Autodesk.Revit.DB
     public Reference Reference { get; internal set; }
     public Curve AsCurve() { return m_curve; }
     public IList<XYZ> Tessellate() { return m_curve.Tessellate(); }
-    public XYZ Evaluate(double param) { return m_curve.Evaluate(param, true); }
   }
 
   public partial class EdgeArray : APIArray<Edge>

@@ -4,7 +4,6 @@
 //   PARAM <tab> guid <tab> name <tab> parameter type <tab> group id <tab> visible (1 or 0)
 // Written from the project's calls.
 using System;
-using System.Collections;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
@@ -13,17 +12,15 @@ namespace Autodesk.Revit.DB
 {
   public partial class ExternalDefinition : Definition
   {
-    internal ExternalDefinition(string name, ParameterType type, Guid guid, bool visible, DefinitionGroup group)
+    internal ExternalDefinition(string name, ParameterType type, Guid guid, bool visible)
       : base(name, type, BuiltInParameterGroup.INVALID)
     {
       GUID = guid;
       Visible = visible;
-      OwnerGroup = group;
     }
 
     public Guid GUID { get; }
     public bool Visible { get; }
-    public DefinitionGroup OwnerGroup { get; }
 
     /// <summary>Definitions read from the file at different times are the same parameter.</summary>
     public override bool Equals(object obj) { return obj is ExternalDefinition && ((ExternalDefinition)obj).GUID == GUID; }
@@ -44,7 +41,7 @@ namespace Autodesk.Revit.DB
         else if (f[0] == "PARAM" && f.Length == 6)
         {
           DefinitionGroup g = Groups.m_items.First(x => x.m_id == int.Parse(f[4]));
-          g.Definitions.m_items.Add(new ExternalDefinition(f[2], (ParameterType)Enum.Parse(typeof(ParameterType), f[3]), new Guid(f[1]), f[5] == "1", g));
+          g.Definitions.m_items.Add(new ExternalDefinition(f[2], (ParameterType)Enum.Parse(typeof(ParameterType), f[3]), new Guid(f[1]), f[5] == "1"));
         }
         else
           throw new Autodesk.Revit.Exceptions.InvalidOperationException("Malformed shared parameter file: " + line);
@@ -67,13 +64,12 @@ namespace Autodesk.Revit.DB
     }
   }
 
-  public partial class DefinitionGroups : IEnumerable
+  public partial class DefinitionGroups
   {
     private readonly DefinitionFile m_file;
     internal readonly List<DefinitionGroup> m_items = new List<DefinitionGroup>();
     internal DefinitionGroups(DefinitionFile file) { m_file = file; }
 
-    public int Size { get { return m_items.Count; } }
     public DefinitionGroup this[string name] { get { return m_items.FirstOrDefault(g => g.Name == name); } }
 
     public DefinitionGroup Create(string name)
@@ -84,8 +80,6 @@ namespace Autodesk.Revit.DB
       m_file.save();
       return g;
     }
-
-    public IEnumerator GetEnumerator() { return m_items.GetEnumerator(); }
   }
 
   public partial class DefinitionGroup
@@ -95,26 +89,24 @@ namespace Autodesk.Revit.DB
     {
       m_id = id;
       Name = name;
-      Definitions = new Definitions(file, this);
+      Definitions = new Definitions(file);
     }
     public string Name { get; }
     public Definitions Definitions { get; }
   }
 
-  public partial class Definitions : IEnumerable
+  public partial class Definitions
   {
     private readonly DefinitionFile m_file;
-    private readonly DefinitionGroup m_group;
     internal readonly List<ExternalDefinition> m_items = new List<ExternalDefinition>();
-    internal Definitions(DefinitionFile file, DefinitionGroup group) { m_file = file; m_group = group; }
+    internal Definitions(DefinitionFile file) { m_file = file; }
 
-    public int Size { get { return m_items.Count; } }
     public Definition this[string name] { get { return m_items.FirstOrDefault(d => d.Name == name); } }
 
     public Definition Create(string name, ParameterType type, bool visible)
     {
       if (this[name] != null) throw new Autodesk.Revit.Exceptions.ArgumentException("The parameter " + name + " exists already.");
-      var d = new ExternalDefinition(name, type, Guid.NewGuid(), visible, m_group);
+      var d = new ExternalDefinition(name, type, Guid.NewGuid(), visible);
       m_items.Add(d);
       m_file.save();
       return d;
@@ -127,7 +119,5 @@ namespace Autodesk.Revit.DB
       m_file.save();
       return n;
     }
-
-    public IEnumerator GetEnumerator() { return m_items.GetEnumerator(); }
   }
 }

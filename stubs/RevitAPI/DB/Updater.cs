@@ -5,7 +5,7 @@ using System.Collections.Generic;
 
 namespace Autodesk.Revit.DB
 {
-  public enum ChangePriority { Annotations, DetailComponents, RoomsSpacesZones, Views, GridsLevelsReferencePlanes, FloorsRoofsStructuralWalls, Structure, MEPAccessoriesFittingsSegmentsWires, MEPFixtures, MEPSystems, MEPCalculations, InteriorWalls, DoorsOpeningsWindows, FreeStandingComponents, Rebar, ConnectionsJoints }
+  public enum ChangePriority { Structure }
 
   public partial class AddInId
   {

@@ -81,11 +81,6 @@ namespace Autodesk.Revit.DB
   {
     private readonly XYZ[] m_basis = { XYZ.BasisX, XYZ.BasisY, XYZ.BasisZ };
 
-    public Transform(Transform source)
-    {
-      if (source != null) { Origin = source.Origin; source.m_basis.CopyTo(m_basis, 0); }
-    }
-
     private Transform() { }
 
     /// <summary>A fresh identity each time, so callers may change it.</summary>
@@ -164,21 +159,18 @@ namespace Autodesk.Revit.DB
       Origin = origin;
       XYZ helper = Math.Abs(Normal.Z) < 0.9 ? XYZ.BasisZ : XYZ.BasisX;
       XVec = helper.CrossProduct(Normal).Normalize();
-      YVec = Normal.CrossProduct(XVec);
     }
 
     public Plane(XYZ xVec, XYZ yVec, XYZ origin)
     {
       XVec = xVec.Normalize();
       Normal = xVec.CrossProduct(yVec).Normalize();
-      YVec = Normal.CrossProduct(XVec);
       Origin = origin;
     }
 
     public XYZ Normal { get; }
     public XYZ Origin { get; }
     public XYZ XVec { get; }
-    public XYZ YVec { get; }
   }
 
   public partial class BoundingBoxXYZ
@@ -186,7 +178,6 @@ namespace Autodesk.Revit.DB
     public XYZ Min { get; set; } = XYZ.Zero;
     public XYZ Max { get; set; } = XYZ.Zero;
     public Transform Transform { get; set; } = Transform.Identity;
-    public bool Enabled { get; set; } = true;
   }
 
   public partial class BoundingBoxUV

@@ -31,7 +31,7 @@ namespace Autodesk.Revit.UI
   {
     public UIDocument(Document document) { Document = document; }
     public Document Document { get; }
-    public Autodesk.Revit.UI.Selection.Selection Selection { get { return m_selection ?? (m_selection = new Autodesk.Revit.UI.Selection.Selection(Document)); } }
+    public Autodesk.Revit.UI.Selection.Selection Selection { get { return m_selection ?? (m_selection = new Autodesk.Revit.UI.Selection.Selection()); } }
     private Autodesk.Revit.UI.Selection.Selection m_selection;
   }
 
@@ -143,24 +143,13 @@ namespace Autodesk.Revit.UI.Selection
   /// <summary>The user's clicks are the references that the host queued; with none left, the pick is cancelled.</summary>
   public partial class Selection
   {
-    private readonly Document m_document;
-    internal Selection(Document document) { m_document = document; }
+    internal Selection() { }
     public Queue<Reference> QueuedPicks { get; } = new Queue<Reference>();
-    public ElementSet Elements { get; } = new ElementSet();
 
-    public Reference PickObject(ObjectType objectType, string statusPrompt) { return PickObject(objectType, null, statusPrompt); }
-
-    /// <summary>Clicks on elements or parts that the filter refuses are passed over, as Revit does not accept them.</summary>
-    public Reference PickObject(ObjectType objectType, ISelectionFilter selectionFilter, string statusPrompt)
+    public Reference PickObject(ObjectType objectType, string statusPrompt)
     {
       Console.WriteLine("[Pick] " + statusPrompt);
-      while (QueuedPicks.Count > 0)
-      {
-        Reference r = QueuedPicks.Dequeue();
-        if (selectionFilter == null) return r;
-        bool whole = r.ElementReferenceType == ElementReferenceType.REFERENCE_TYPE_NONE;
-        if (selectionFilter.AllowElement(m_document.GetElement(r)) && (whole || selectionFilter.AllowReference(r, null))) return r;
-      }
+      if (QueuedPicks.Count > 0) return QueuedPicks.Dequeue();
       throw new Autodesk.Revit.Exceptions.OperationCanceledException("The user cancelled the pick.");
     }
   }

@@ -1,4 +1,4 @@
-// Stand-in for Revit's API (Autodesk.Revit.DB): lines and arcs with real evaluation, projection
+// Stand-in for Revit's API (Autodesk.Revit.DB): lines and arcs with real evaluation, distance
 // and intersection. Written from the project's calls.
 using System;
 using System.Collections;

@@ -32,14 +32,14 @@ namespace BrareRio
         {
             get
             {
-            string appDataDir = System.Environment.GetFolderPath(System.Environment.SpecialFolder.ApplicationData) + "\\BrareRio\\" + m_revitVersion + "\\BrareRio for Revit " + m_BrareRioVersion ;
-            if (CurrentProcess.Information.Is64Bit())
-            {
-                // 64-bit processes get their own folder, e.g. "BrareRio for Revit 2012 X64\".
-                appDataDir += " X64";
-            }
-            appDataDir += "\\";
-            return appDataDir;
+                string appDataDir = System.Environment.GetFolderPath(System.Environment.SpecialFolder.ApplicationData) + "\\BrareRio\\" + m_revitVersion + "\\BrareRio for Revit " + m_BrareRioVersion ;
+                if (CurrentProcess.Information.Is64Bit())
+                {
+                    // 64-bit processes get their own folder, e.g. "BrareRio for Revit 2012 X64\".
+                    appDataDir += " X64";
+                }
+                appDataDir += "\\";
+                return appDataDir;
             }
         }
 

@@ -1,5 +1,6 @@
-// Plays Revit's part for the framework library 007: registers a plugin, raises document events
-// through the stand-in, and runs a command through ExternalCommandBase.
+// Plays Revit's part for the framework library 007: subscribes 007's forwarders to the session's
+// events, registers a plugin, raises document events through the stand-in, and runs a command
+// through ExternalCommandBase.
 using System;
 using Autodesk.Revit.ApplicationServices;
 using Autodesk.Revit.DB;
@@ -39,10 +40,22 @@ namespace BrareRio.Example
       var second = new Document(app, System.IO.Path.Combine(folder, "Second.rvt"));
       View firstView = new View3D(first) { Name = "{3D}" }, secondView = new View3D(second) { Name = "{3D}" };
 
+      // As an add-in's OnStartup does, 007's forwarders are subscribed to the session's events.
+      var startup = new UIControlledApplication(app);
+      var events = startup.ControlledApplication;
+      events.DocumentSaving += Application.instance().OnDocumentSaving;
+      events.DocumentSaved += Application.instance().OnDocumentSaved;
+      events.DocumentSavingAs += Application.instance().OnDocumentSavingAs;
+      events.DocumentSavedAs += Application.instance().OnDocumentSavedAs;
+      events.DocumentClosing += Application.instance().OnDocumentClosing;
+      events.DocumentClosed += Application.instance().OnDocumentClosed;
+      events.DocumentOpened += Application.instance().OnDocumentOpened;
+      startup.ViewActivated += Application.instance().OnViewActivated;
+
       Application.instance().addPlugin(new PrintingPlugin());
-      Application.instance().OnDocumentOpened(app, new DocumentOpenedEventArgs(first));
-      Application.instance().OnDocumentSaving(app, new DocumentSavingEventArgs(first));
-      Application.instance().OnViewActivated(uiApp, new ViewActivatedEventArgs(firstView, secondView));
+      events.Raise(new DocumentOpenedEventArgs(first));
+      events.Raise(new DocumentSavingEventArgs(first));
+      startup.Raise(new ViewActivatedEventArgs(firstView, secondView));
 
       uiApp.ActiveUIDocument = new UIDocument(second);
       string message = "";

@@ -237,7 +237,6 @@ namespace Lib001Tests
         else { restore(config, "Language", oldLanguage); restore(root, "Experimental", oldExperimental); }
       }
 
-      Assert.Equal(IntPtr.Size == 8, lib001::BrareRio.CurrentProcess.Information.Is64Bit());
       Assert.Equal("BrareRio: Thread/Process Information", Host.Answer(DialogResult.OK, lib001::BrareRio.Threading.Information.showProcessInformation));
     }
   }

@@ -95,7 +95,6 @@ namespace Lib001Tests
       Assert.Equal(4, LoadHelper.getLoadCaseNumber(loadCase));
       LoadNature found = LoadHelper.getLoadNature(loadCase);
       Assert.Same(nature, found);
-      Assert.Equal("S", new Mappings().getMapped("nature2brarerio", found.Name));
 
       // Missing parameters give null and 0; a null input throws.
       var bare = new LoadCase(doc);

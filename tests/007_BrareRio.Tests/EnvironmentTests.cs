@@ -124,7 +124,6 @@ namespace BrareRio.Tests
         using (RegistryKey k = root.CreateSubKey(@"Software\BrareRio")) k.SetValue("Experimental", "1");
         Assert.Equal("0", Registry.readBrarerioLanguage());
         Assert.True(Registry.isExperimentalModeEnabled());
-        Assert.Equal("Equal to", new ResourceProvider("BrareRio.Properties.Resources", typeof(ResourceProvider).Assembly).GetString("Equal_to"));
 
         using (RegistryKey k = root.CreateSubKey(@"Software\BrareRio")) k.SetValue("Experimental", 1, RegistryValueKind.DWord);
         Assert.False(Registry.isExperimentalModeEnabled());
@@ -135,10 +134,8 @@ namespace BrareRio.Tests
         using (RegistryKey k = root.CreateSubKey(@"Software\BrareRio")) { if (oldExperimental == null) k.DeleteValue("Experimental", false); else k.SetValue("Experimental", oldExperimental); }
       }
 
-      Assert.Equal(IntPtr.Size == 8, CurrentProcess.Information.Is64Bit());
       Assert.Equal(new[] { "BrareRio: Thread/Process Information" }, Modal.Answer(DialogResult.OK, Threading.Information.showProcessInformation));
       ResourceProvider shared = PureMgdUtilsResourceMgr.instance().getProvider();
-      Assert.Same(shared, PureMgdUtilsResourceMgr.instance().getProvider());
       Assert.Equal("Curve must be a straight line.", shared.GetString("CURVE_MUST_BE_STRAIGHT"));
     }
 

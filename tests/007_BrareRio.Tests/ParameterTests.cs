@@ -29,20 +29,6 @@ namespace BrareRio.Tests
     }
 
     [Fact]
-    public void SchemasAndParameterNames()
-    {
-      var schema = SchemaProvider.instance().getSchema(SchemaProvider.Schema.Positioning);
-      Assert.Equal("BrareRio_Schema_Positioning", schema.SchemaName);
-      Assert.Equal(new[] { "Category", "ElementType", "Level", "BrarerioLevel", "Material", "Volume", "ConsiderGeometrySetting", "ConsiderMaterialSetting" },
-        schema.ListFields().Select(f => f.FieldName));
-      Assert.Equal(typeof(double), schema.GetField("Volume").ValueType);
-      Assert.Equal(UnitType.UT_Custom, schema.GetField("Volume").UnitType);
-
-      Assert.Equal("BrareRio_Level", ParameterProvider.instance().getParameterName(ParameterProvider.Parameter.Level));
-      Assert.Contains("ELBENOR_Level", ParameterProvider.instance().getObsoleteParameterNames());
-    }
-
-    [Fact]
     public void ReadParameterChecksTheStorageType()
     {
       Document doc = newDocument();

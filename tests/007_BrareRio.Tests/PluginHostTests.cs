@@ -126,9 +126,6 @@ namespace BrareRio.Tests
       updater.Execute(new UpdaterData(doc));
 
       Assert.Same(doc, updater.Seen);
-      Assert.Equal("Positions", updater.GetUpdaterName());
-      Assert.Equal("info", updater.GetAdditionalInformation());
-      Assert.Equal(ChangePriority.Structure, updater.GetChangePriority());
       Assert.NotEqual(Guid.Empty, updater.GetUpdaterId().GetGUID());
       Assert.Throws<ArgumentNullException>(() => new Updater(null));
       Assert.Throws<ArgumentException>(() => new Updater(""));

@@ -1,9 +1,7 @@
 using Autodesk.Revit.DB;
 
-namespace BrareRio.Utils
-{
-    public static class ViewHelper
-    {
+namespace BrareRio.Utils {
+    public static class ViewHelper {
         /// <summary>
         /// The first 3D view of the document that is not a template, or null.
         /// </summary>

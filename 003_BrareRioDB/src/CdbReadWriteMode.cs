@@ -6,12 +6,12 @@ namespace BrareRio.DB
     public enum CdbReadWriteMode
     {
         /// <summary>
-        /// The record replaces the first record stored under its keys.
+        /// The record replaces all records stored under its keys.
         /// </summary>
         kOverwriteRecord = 0,
 
         /// <summary>
-        /// The record is added after the last one written.
+        /// The record is added after the last one stored under its keys.
         /// </summary>
         kAppendRecord = 1,
     }

@@ -32,7 +32,7 @@ namespace BrareRio.DB
             {
                 return 0;
             }
-            // Reopening discards unflushed cache contents and restarts append numbering at zero.
+            // Reopening discards unflushed cache contents; append numbering follows the records read.
             m_recordIdx = 0U;
             m_cachedNOD.Clear();
             try
@@ -152,15 +152,23 @@ namespace BrareRio.DB
             // though del and getKeysForKwh reject it.
             if (arg != null && len > 0 && (kwh > 0 || kwl > 0))
             {
-                // m_recordIdx is shared across all keys: an append after writing key A continues
-                // A's numbering under key B. Example: overwrite on (1,1) uses 0, then append on
-                // (2,5) uses 1.
+                // Overwrite uses index 0; append uses one past the highest index stored under the
+                // same key pair, or 1 when none. Example: overwrite on (1,1) uses 0, then append on
+                // (1,1) uses 1 and append on (2,5) uses 1.
                 if (mode == CdbReadWriteMode.kOverwriteRecord)
                 {
                     m_recordIdx = 0U;
                 }
                 else if (mode == CdbReadWriteMode.kAppendRecord)
                 {
+                    m_recordIdx = 0U;
+                    if (m_cachedNOD.ContainsKey(kwh) && m_cachedNOD[kwh].ContainsKey(kwl))
+                    {
+                        foreach (int idx in m_cachedNOD[kwh][kwl].Keys)
+                        {
+                            m_recordIdx = Math.Max(m_recordIdx, (uint)idx);
+                        }
+                    }
                     m_recordIdx++;
                 }
                 try
@@ -171,6 +179,11 @@ namespace BrareRio.DB
                     IntPtr ptr = new IntPtr(arg);
                     Marshal.Copy(ptr, buffer, 0, (int)len);
                     string base64String = Convert.ToBase64String(buffer);
+                    // An overwrite replaces every record stored under the key pair.
+                    if (mode == CdbReadWriteMode.kOverwriteRecord && m_cachedNOD.ContainsKey(kwh))
+                    {
+                        m_cachedNOD[kwh].Remove(kwl);
+                    }
                     writeSingleRecordToCache(kwh, kwl, (int)m_recordIdx, base64String);
                     return 0;
                 }
@@ -384,8 +397,8 @@ namespace BrareRio.DB
                         }
                     }
                 }
-                // With an empty cache nothing is written, so deleting all records in memory leaves
-                // the previous entity in the document unchanged.
+                // With an empty cache the stored entity is deleted, so records deleted in memory
+                // do not come back on the next open.
                 if (recordStringList.Count > 0)
                 {
                     Autodesk.Revit.DB.ExtensibleStorage.Entity e = new
@@ -395,6 +408,11 @@ namespace BrareRio.DB
                     // SetEntity replaces the whole entity, so the stored list always mirrors the
                     // full cache rather than merging with older contents.
                     this.getEntityElement().SetEntity(e);
+                }
+                else
+                {
+                    this.getEntityElement().DeleteEntity(
+                        SchemaProvider.instance().getSchema(SchemaProvider.Schema.NOD));
                 }
                 return (true);
             }

@@ -66,7 +66,7 @@ namespace BrareRio.DB.Tests
         Assert.Equal(3, cdb.getKeysForKwh(3, new HashSet<int>()));
 
         var schema = SchemaProvider.instance().getSchema(SchemaProvider.Schema.NOD);
-        var expected = new[] { record("1-1-0", "first"), record("2-5-2", "third") };
+        var expected = new[] { record("1-1-0", "first"), record("2-5-1", "third") };
         using (var t = new Transaction(doc, "Flush NOD"))
         {
           t.Start();
@@ -85,6 +85,35 @@ namespace BrareRio.DB.Tests
           reread.flush();
           Assert.Equal(expected, doc.ProjectInformation.GetEntity(schema).Get<IList<string>>("RecordList").OrderBy(r => r));
           reread.remove();
+          t.Commit();
+        }
+        Assert.False(doc.ProjectInformation.GetEntity(schema).IsValid());
+      });
+    }
+
+    [Fact]
+    public void StoredRecordsAreAppendedOverwrittenAndAllDeleted()
+    {
+      string path = System.IO.Path.Combine(System.IO.Path.GetTempPath(), "NodCdbStored.rvt");
+      run(path, doc =>
+      {
+        var schema = SchemaProvider.instance().getSchema(SchemaProvider.Schema.NOD);
+        Func<IEnumerable<string>> stored = () => doc.ProjectInformation.GetEntity(schema).Get<IList<string>>("RecordList").OrderBy(r => r);
+        var entity = new Autodesk.Revit.DB.ExtensibleStorage.Entity(schema);
+        entity.Set<IList<string>>("RecordList", new List<string> { record("1-1-1", "a"), record("1-1-2", "b"), record("2-1-1", "c"), record("2-1-2", "d") });
+        var cdb = new NodCdb(path);
+        using (var t = new Transaction(doc, "NOD"))
+        {
+          t.Start();
+          doc.ProjectInformation.SetEntity(entity);
+          Assert.Equal(0, cdb.open(path, CdbLockMode.kExclusiveLocking));
+          Assert.Equal(0, write(cdb, 1, 1, "e", CdbReadWriteMode.kAppendRecord));
+          Assert.Equal(0, write(cdb, 2, 1, "f", CdbReadWriteMode.kOverwriteRecord));
+          cdb.flush();
+          Assert.Equal(new[] { record("1-1-1", "a"), record("1-1-2", "b"), record("1-1-3", "e"), record("2-1-0", "f") }, stored());
+          Assert.Equal(0, cdb.del(1));
+          Assert.Equal(0, cdb.del(2));
+          cdb.flush();
           t.Commit();
         }
         Assert.False(doc.ProjectInformation.GetEntity(schema).IsValid());

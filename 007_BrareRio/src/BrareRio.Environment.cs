@@ -30,9 +30,9 @@ namespace BrareRio
       set
       {
         m_registryConfigPath = value;
-        // The finder still holds the list built before, so findFile ignores the new paths until
-        // addSearchPath builds a new finder.
+        // The finder is rebuilt from the new list, so findFile searches the new paths at once.
         initEnvironmentPath();
+        m_finder = new FileSystem.FindFile(m_dirs);
       }
     }
 
@@ -69,9 +69,8 @@ namespace BrareRio
     {
       // open the config for writing
       RegistryKey reg = Microsoft.Win32.Registry.CurrentUser;
-      // The key is opened writable under HKEY_CURRENT_USER and is not created; if it is missing,
-      // sub is null and SetValue throws.
-      RegistryKey sub = reg.OpenSubKey(this.RegistryConfigPath, true);
+      // The key is opened writable under HKEY_CURRENT_USER, and created if it is missing.
+      RegistryKey sub = reg.CreateSubKey(this.RegistryConfigPath);
 
       // when no path list is set, simply write an empty string to the registry!
       if (m_supportPaths == null)
@@ -98,6 +97,7 @@ namespace BrareRio
       {
         // create the path list with path from the environment
         m_dirs = new FileSystem.PathList();
+        m_supportPaths = null;
 
         // PATH comes first, so its directories precede the registry support paths in the search
         // order.
@@ -118,8 +118,7 @@ namespace BrareRio
             string sPaths = (string)sub.GetValue("SupportPaths");
             sub.Close();
 
-            // With no stored paths, m_supportPaths keeps any earlier list, or stays null on first
-            // load.
+            // With no stored paths, m_supportPaths stays null.
             if (!string.IsNullOrEmpty(sPaths))
             {
               m_supportPaths = new FileSystem.PathList(sPaths);

@@ -104,9 +104,16 @@ namespace BrareRio
             // Therefore notify the application whether a command is running or not.
             Application.instance().setExternalCommandData(revit);
             // The application's command data is set only for the duration of this call and reset
-            // to null afterwards.
-            Result resultCode = subExecute(revit, ref message, elements);
-            Application.instance().setExternalCommandData(null);
+            // to null afterwards, also when subExecute throws.
+            Result resultCode;
+            try
+            {
+                resultCode = subExecute(revit, ref message, elements);
+            }
+            finally
+            {
+                Application.instance().setExternalCommandData(null);
+            }
             return resultCode;
         }
 

@@ -139,7 +139,7 @@ namespace BrareRio {
                 if (is_x64) address += "_x64";
                 TaskDialog.Show("BrareRio", string.Format("Failed to find {0} installation!", address));
 
-                System.Windows.Forms.FolderBrowserDialog fwd = new System.Windows.Forms.FolderBrowserDialog();
+                using System.Windows.Forms.FolderBrowserDialog fwd = new System.Windows.Forms.FolderBrowserDialog();
                 fwd.Description = "Select " + address + " installation directory:";
                 fwd.RootFolder = System.Environment.SpecialFolder.MyComputer;
                 fwd.SelectedPath = System.Environment.GetFolderPath(System.Environment.SpecialFolder.ProgramFiles);

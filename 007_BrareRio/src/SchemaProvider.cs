@@ -28,8 +28,8 @@ namespace BrareRio
         }
 
         /// <summary>
-        /// Each call builds the schema again from scratch instead of reusing one that is already
-        /// registered.
+        /// A schema already registered in the session is looked up and reused; it is built only
+        /// when it is missing.
         /// </summary>
         public Autodesk.Revit.DB.ExtensibleStorage.Schema getSchema(Schema schema)
         {
@@ -48,7 +48,11 @@ namespace BrareRio
         {
             // The GUID identifies the schema in stored data; changing it or any field makes
             // existing data unreadable under the new schema.
-            SchemaBuilder schemaBuilder = new SchemaBuilder(new Guid("7A53D135-D887-41B1-91D4-11BF3D20518F"));
+            Guid guid = new Guid("7A53D135-D887-41B1-91D4-11BF3D20518F");
+            Autodesk.Revit.DB.ExtensibleStorage.Schema registered = Autodesk.Revit.DB.ExtensibleStorage.Schema.Lookup(guid);
+            if (registered != null)
+                return registered;
+            SchemaBuilder schemaBuilder = new SchemaBuilder(guid);
             schemaBuilder.SetSchemaName("BrareRio_Schema_Positioning");
             schemaBuilder.SetVendorId("VENDORID");
             schemaBuilder.SetReadAccessLevel(AccessLevel.Public);
@@ -97,7 +101,11 @@ namespace BrareRio
         {
             // The GUID identifies the schema in stored data; changing it or any field makes
             // existing data unreadable under the new schema.
-            SchemaBuilder schemaBuilder = new SchemaBuilder(new Guid("602F34EE-B3B5-4E5C-85E2-7F3E6FE38D65"));
+            Guid guid = new Guid("602F34EE-B3B5-4E5C-85E2-7F3E6FE38D65");
+            Autodesk.Revit.DB.ExtensibleStorage.Schema registered = Autodesk.Revit.DB.ExtensibleStorage.Schema.Lookup(guid);
+            if (registered != null)
+                return registered;
+            SchemaBuilder schemaBuilder = new SchemaBuilder(guid);
             schemaBuilder.SetSchemaName("BrareRio_Schema_NOD");
             schemaBuilder.SetVendorId("VENDORID");
             schemaBuilder.SetReadAccessLevel(AccessLevel.Public);

@@ -44,12 +44,11 @@ namespace BrareRio.Tests
         string firstOfPath = System.Environment.GetEnvironmentVariable("PATH").Split(';')[0];
         Assert.Equal(backslashed(firstOfPath), search[0]);
         Assert.Equal(new[] { backslashed(a), backslashed(b) }, search.Skip(search.Count - 2));
-        Assert.False(env.findFile("a.txt").found);
-
-        env.addSearchPath(c);
         FileSystem.FindResult found = env.findFile("a.txt");
         Assert.True(found.found);
         Assert.Equal(backslashed(a), found.path);
+
+        env.addSearchPath(c);
         Assert.Equal(backslashed(c) + "c.txt", env.findFile("c.txt").fullpath);
         Assert.False(env.findFile("missing.txt").found);
         Assert.False(env.findFile(null).found);
@@ -58,6 +57,12 @@ namespace BrareRio.Tests
         env.saveSupportPaths();
         using (RegistryKey k = Microsoft.Win32.Registry.CurrentUser.OpenSubKey(key))
           Assert.Equal(string.Join(";", new[] { a, b, c }.Select(d => d.Replace('/', '\\'))), k.GetValue("SupportPaths"));
+
+        // A config key that does not exist yet is created on the first save.
+        env.RegistryConfigPath = key + @"\New";
+        env.saveSupportPaths();
+        using (RegistryKey k = Microsoft.Win32.Registry.CurrentUser.OpenSubKey(key + @"\New"))
+          Assert.NotNull(k.GetValue("SupportPaths"));
       }
       finally { Microsoft.Win32.Registry.CurrentUser.DeleteSubKeyTree(key); }
     }

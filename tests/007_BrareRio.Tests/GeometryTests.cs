@@ -101,19 +101,26 @@ namespace BrareRio.Tests
       IList<GeometryObject> modelEdges = symbolEdges.collectGeometryObjects(column.Geometry);
       Assert.Equal(new[] { 1.0, 1, 1, 1 }, lengths(modelEdges));
       Assert.All(modelEdges, e => Assert.InRange(((Edge)e).AsCurve().get_EndPoint(0).X, 8 - 1e-9, 10 + 1e-9));
+
+      // Two instances and no solid of the element's own: the symbol geometry of both counts.
+      GeometryElement pair = geometry(new GeometryInstance(geometry(prism(1, loop(0, 0, 0, 1, 0, 1, 1))), turned),
+        new GeometryInstance(geometry(prism(2, loop(0, 0, 0, 1, 0, 1, 1, 0, 1))), Transform.Identity));
+      Assert.Equal(21, new EdgeCollector().collectGeometryObjects(pair).Count);
+      Assert.Equal(11, new FaceCollector().collectGeometryObjects(pair).Count);
+      Assert.Equal(2, new SolidCollector().collectGeometryObjects(pair).Count);
     }
 
     [Fact]
-    public void FiltersRefuseBadInputAndAThrowingFilterPasses()
+    public void FiltersRefuseBadInputAndAThrowingFilterRejects()
     {
       Assert.Throws<ArgumentException>(() => new EdgeOrthogonalityFilter(XYZ.BasisZ * 2, XYZ.BasisZ));
       Assert.Throws<ArgumentNullException>(() => new GeneratingElementFilter(null));
       var wall = new Wall(m_doc) { Geometry = geometry(prism(1, loop(0, 0, 0, 1, 0, 1, 1, 0, 1))) };
       // GeneratingElementFilter reads edge references only, so it throws on faces, which the
-      // collector counts as passing.
+      // collector counts as failing.
       var faces = new FaceCollector();
       faces.addFilter(new GeneratingElementFilter(new Wall(m_doc)));
-      Assert.Equal(6, faces.collectGeometryObjects(wall.Geometry).Count);
+      Assert.Empty(faces.collectGeometryObjects(wall.Geometry));
     }
 
     [Fact]

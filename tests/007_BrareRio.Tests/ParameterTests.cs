@@ -132,6 +132,10 @@ namespace BrareRio.Tests
       LabUtils.DeleteSharedParamsDefinition(group, "Thickness");
       Assert.Null(doc.Application.OpenSharedParameterFile().Groups["Group"].Definitions["Thickness"]);
       Assert.Equal(Autodesk.Revit.UI.Result.Failed, LabUtils.CreateSharedParameter(doc, "Group", "Outside", ParameterType.Text, BuiltInCategory.OST_ProjectInformation, true));
+
+      // A schema is built once in a session and looked up on later calls.
+      foreach (SchemaProvider.Schema kind in new[] { SchemaProvider.Schema.NOD, SchemaProvider.Schema.Positioning })
+        Assert.Same(SchemaProvider.instance().getSchema(kind), SchemaProvider.instance().getSchema(kind));
     }
 
     [Fact]

@@ -28,8 +28,10 @@ namespace BrareRio.Tests
     {
       public Document Seen;
       public UIDocument SeenUIDocument;
+      public bool Fails;
       protected override Result subExecute(ExternalCommandData revit, ref string message, ElementSet elements)
       {
+        if (Fails) throw new InvalidOperationException("failed");
         Seen = Application.instance().RevitDocument;
         SeenUIDocument = Application.instance().RevitUIDocument;
         Assert.Same(revit.Application, Application.instance().RevitUIApplication);
@@ -112,6 +114,9 @@ namespace BrareRio.Tests
       Assert.Equal("done", message);
       Assert.Same(uiApp.ActiveUIDocument.Document, cmd.Seen);
       Assert.Same(uiApp.ActiveUIDocument, cmd.SeenUIDocument);
+      // A command that throws leaves no context behind either.
+      cmd.Fails = true;
+      Assert.Throws<InvalidOperationException>(() => cmd.Execute(new ExternalCommandData(uiApp), ref message, new ElementSet()));
       Assert.Throws<Exception>(() => Application.instance().RevitDocument);
       Assert.Throws<Exception>(() => Application.instance().RevitUIApplication);
       Assert.Throws<Exception>(() => Application.instance().RevitUIDocument);

@@ -85,7 +85,9 @@ namespace BrareRio.DBUtils
                                 // the key.
                                 if(!containedCurves.ContainsKey(curveToCheck))
                                     containedCurves.Add(curveToCheck, new List<Curve>());
-                                containedCurves[curveToCheck].Add(curve);
+                                // The pair's reverse visit, a Subset, lists it too; it is listed once.
+                                if(!containedCurves[curveToCheck].Contains(curve))
+                                    containedCurves[curveToCheck].Add(curve);
                             }
                             break;
 
@@ -99,7 +101,8 @@ namespace BrareRio.DBUtils
                                 {
                                     if(!containedCurves.ContainsKey(curve))
                                         containedCurves.Add(curve, new List<Curve>());
-                                    containedCurves[curve].Add(curveToCheck);
+                                    if(!containedCurves[curve].Contains(curveToCheck))
+                                        containedCurves[curve].Add(curveToCheck);
                                 }
                                 else
                                 {

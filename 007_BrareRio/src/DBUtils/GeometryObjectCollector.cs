@@ -59,12 +59,11 @@ namespace BrareRio.DBUtils
         // All filters must pass; the first failing filter ends the check for that object.
         foreach( IGeometryObjectFilter filter in m_filters )
         {
-          // A filter that throws is treated as passing, so an object rejected by a throwing filter
-          // still appears in the result.
+          // A filter that throws is treated as failing, so the object is left out of the result.
           try {
             if( !filter.passesFilter(geo) ) { passes = false; break; }
           }
-          catch{}
+          catch{ passes = false; break; }
         }
         if(passes) result.Add(geo);
       }
@@ -111,9 +110,8 @@ namespace BrareRio.DBUtils
               geoElement = inst.GetSymbolGeometry( inst.Transform );
             else
               geoElement = inst.GetSymbolGeometry();
-            // Each instance overwrites the result, so with several instances only the last one's
-            // edges are returned.
-            result = collectEdges(geoElement);
+            // The edges of every instance are added to the result.
+            foreach (GeometryObject edge in collectEdges(geoElement)) result.Add(edge);
           }
         }
       }
@@ -156,8 +154,8 @@ namespace BrareRio.DBUtils
               geoElement = inst.GetSymbolGeometry( inst.Transform );
             else
               geoElement = inst.GetSymbolGeometry();
-            // As with edges, only the last geometry instance's faces survive.
-            result = collectFaces(geoElement);
+            // As with edges, the faces of every geometry instance are kept.
+            foreach (GeometryObject face in collectFaces(geoElement)) result.Add(face);
           }
         }
       }
@@ -200,8 +198,8 @@ namespace BrareRio.DBUtils
               geoElement = inst.GetSymbolGeometry( inst.Transform );
             else
               geoElement = inst.GetSymbolGeometry();
-            // Only the last instance's solids are kept.
-            result = collectSolids(geoElement);
+            // The solids of every instance are kept.
+            foreach (GeometryObject solid in collectSolids(geoElement)) result.Add(solid);
           }
         }
       }

@@ -89,7 +89,7 @@ namespace BrareRio.DBUtils
 
       Reference reference = null;
       // Only edges carry a reference here; any other geometry type throws, which the collector
-      // treats as passing.
+      // treats as failing.
       if(geo is Edge)
         reference = ((Edge)geo).Reference;
 

@@ -22,6 +22,7 @@ namespace Autodesk.Revit.DB.ExtensibleStorage
   public partial class Schema
   {
     internal readonly List<Field> m_fields = new List<Field>();
+    internal static readonly Dictionary<Guid, Schema> s_registered = new Dictionary<Guid, Schema>();
 
     internal Schema(Guid guid) { GUID = guid; }
 
@@ -32,6 +33,8 @@ namespace Autodesk.Revit.DB.ExtensibleStorage
     public AccessLevel WriteAccessLevel { get; internal set; }
     public IList<Field> ListFields() { return m_fields.ToList(); }
     public Field GetField(string name) { return m_fields.FirstOrDefault(f => f.FieldName == name); }
+    /// <summary>The schema registered in the session under that GUID, or null.</summary>
+    public static Schema Lookup(Guid guid) { Schema s; return s_registered.TryGetValue(guid, out s) ? s : null; }
 
   }
 
@@ -61,8 +64,12 @@ namespace Autodesk.Revit.DB.ExtensibleStorage
       return new FieldBuilder(f);
     }
 
-    /// <summary>Building a schema with the same GUID again gives an equal one, whose entities are the same.</summary>
-    public Schema Finish() { return m_schema; }
+    /// <summary>Registers the schema in the session; a GUID that is registered already is refused, as in Revit.</summary>
+    public Schema Finish()
+    {
+      if (Schema.s_registered.ContainsKey(m_schema.GUID)) throw new Autodesk.Revit.Exceptions.ArgumentException("A schema with this GUID exists already.");
+      return Schema.s_registered[m_schema.GUID] = m_schema;
+    }
   }
 
   /// <summary>The values of a schema's fields; an entity made without a schema is not valid.</summary>

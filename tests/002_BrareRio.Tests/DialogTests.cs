@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using System.Reflection;
 using System.Windows.Forms;
 using System.Xml.Linq;
 using Autodesk.Revit.DB;
@@ -63,6 +64,38 @@ namespace BrareRio.Tests
       XElement xml = XElement.Load(Path.Combine(folder, "Tower_A1_01.xml"));
       Assert.Equal(new[] { "Section 1_North_ West" }, xml.Element("Views").Elements("View").Select(v => (string)v.Element("Name")));
       Assert.Equal(new[] { "Tower_A1_01.dwg", "Tower_A1_01.log", "Tower_A1_01.xml", "Tower_A1_01_Section 1_North_ West.dwg" }, Files(folder));
+    }
+
+    [Fact]
+    public void ATypedTargetTakesTheTypeOfItsOwnEarlierExport()
+    {
+      string folder = Folder();
+      foreach (string name in new[] { "Tower_A1_01", "Plan.v2" })
+      {
+        File.WriteAllText(Path.Combine(folder, name + ".xml"), "<Sheet/>");
+        File.WriteAllText(Path.Combine(folder, name + ".dwg"), "master");
+      }
+      bool xrefEnabled = false;
+      ViewSheet sheet;
+      Action<Form> type(string target) => f =>
+      {
+        var box = Find<TextBox>(f, "textBoxSaveAs");
+        box.Text = folder + "\\" + target;
+        typeof(Control).GetMethod("OnLeave", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(box, new object[] { EventArgs.Empty });
+        xrefEnabled = Find<RadioButton>(f, "radioButton2").Enabled;
+        Click(f, "buttonSave");
+      };
+
+      // No earlier export at the new target: references only is no longer offered, and a full export runs.
+      Assert.Equal(Result.Succeeded, Run(Project(folder, out sheet), type("New.dwg")));
+      Assert.False(xrefEnabled);
+      Assert.Equal("eFull", (string)XElement.Load(Path.Combine(folder, "New.xml")).Element("Mode"));
+
+      // A dot in the name is kept when looking for the earlier export and when writing the new one.
+      Assert.Equal(Result.Succeeded, Run(Project(folder, out sheet), type("Plan.v2.dwg")));
+      Assert.True(xrefEnabled);
+      Assert.Equal("eXREFOnly", (string)XElement.Load(Path.Combine(folder, "Plan.v2.xml")).Element("Mode"));
+      Assert.Contains("Plan.v2.log", Files(folder));
     }
 
     [Fact]

@@ -85,7 +85,7 @@ namespace BrareRio.Tests
       XElement xml = XElement.Load(Path.Combine(folder, "Tower_A1_01.xml"));
       Assert.Equal("eFull", (string)xml.Element("Mode"));
       Assert.Equal(UserDataCache.UserDataCachePath + "Export SOFiCAD_1.txt", (string)xml.Element("LayerFile"));
-      Assert.Equal(".sofstart.dwt", (string)xml.Element("Template"));
+      Assert.Equal("\\sofstart.dwt", (string)xml.Element("Template"));
       Assert.Equal("Project Name Tower Sheet Number A1.01", Leaves(xml.Element("Parameters")));
       Assert.Equal("0.0000 0.0000", Leaves(xml.Element("LLPaperCoord")));
       Assert.Equal("0.6096 0.4572", Leaves(xml.Element("URPaperCoord")));
@@ -176,7 +176,7 @@ namespace BrareRio.Tests
       Assert.Contains("LayerMapping: " + layers, dwg);
       XElement xml = XElement.Load(Path.Combine(folder, "Plan2.xml"));
       Assert.Equal(layers, (string)xml.Element("LayerFile"));
-      Assert.EndsWith(template, (string)xml.Element("Template"));
+      Assert.Equal(template, (string)xml.Element("Template"));
 
       // The next export reads the layer file back from the XML, while it exists.
       Assert.Equal(layers, MainData.LayerFile(folder, "Plan2", LanguageType.German));

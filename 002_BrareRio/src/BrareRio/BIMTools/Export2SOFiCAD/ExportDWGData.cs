@@ -381,11 +381,12 @@ namespace BrareRio.BIMTools.Export2SOFiCAD
             if ((m_exportFolder == null) || (m_exportFileName == null))
                 throw new System.NullReferenceException();
 
-            String log = m_exportFolder + @"\" + Path.GetFileNameWithoutExtension(m_exportFileName) + ".log";
+            String log = m_exportFolder + @"\" + m_exportFileName + ".log";
             if (File.Exists(log))
                 File.Delete(log);
 
             Boolean bStatus = false;
+            XmlTextWriter xmlTextWriter = null;
             using (StreamWriter sw = new StreamWriter(log, false))
             {
                 // The listener is added to the process-wide Trace listeners, so it must be removed
@@ -431,7 +432,7 @@ namespace BrareRio.BIMTools.Export2SOFiCAD
                     LanguageType lang = CommandData.Application.Application.Language;
 
 
-                    XmlTextWriter xmlTextWriter = null;
+                    xmlTextWriter = null;
                     Transaction tran = new Transaction(m_activeDoc);
                     Settings settings = m_activeDoc.Settings;
                     Categories cats = settings.Categories;
@@ -447,7 +448,7 @@ namespace BrareRio.BIMTools.Export2SOFiCAD
                     // In eXREFOnly, Template, Parameters and paper corners are left out. Only
                     // Mode, LayerFile and Views are written.
                     if( !ExportType.Equals(ExportWithViewsForm.ExportType.eXREFOnly) ){
-                        xmlTextWriter.WriteElementString("Template", TemplateFolder + "." + TemplateFile);
+                        xmlTextWriter.WriteElementString("Template", TemplateFolder + "\\" + TemplateFile);
                         xmlTextWriter.WriteStartElement("Parameters");
                         MainData.ScanAndExportParameters(m_activeDoc.ProjectInformation, m_activeDoc, xmlTextWriter);
                         MainData.ScanAndExportParameters(m_activeDoc.ActiveView, m_activeDoc, xmlTextWriter);
@@ -672,7 +673,7 @@ namespace BrareRio.BIMTools.Export2SOFiCAD
                         xmlTextWriter.WriteEndDocument();
                         xmlTextWriter.Close();
                     }
-                    if( sheet == null )
+                    if( sheet != null )
                     {
                         String stmp2 = m_exportFolder + "\\" + m_exportFileName + " - " + sheet.ViewName;
                         File.Delete(stmp2 + ".dwg");
@@ -693,8 +694,10 @@ namespace BrareRio.BIMTools.Export2SOFiCAD
                     // The listener is then removed so later Trace output does not go to a closed
                     // writer.
                     Trace.Flush();
+                    if (xmlTextWriter != null)
+                        xmlTextWriter.Close();
                     sw.Close();
-                    Trace.Close();
+                    listener.Close();
                     Trace.Listeners.Remove(listener);
                 }
             }

@@ -171,7 +171,7 @@ namespace BrareRio.BIMTools.Export2SOFiCAD
                 m_exportData.ExportFolder = Path.GetDirectoryName(path);
                 m_eExportType = this.m_exportData.ExportType;
 
-                string newname = MainData.LayerFile(m_exportData.ExportFolder, Path.GetFileNameWithoutExtension(m_exportData.ExportFileName), m_languageType);
+                string newname = MainData.LayerFile(m_exportData.ExportFolder, m_exportData.ExportFileName, m_languageType);
 
                 modifyLayerMappings(newname);
 
@@ -270,8 +270,8 @@ namespace BrareRio.BIMTools.Export2SOFiCAD
             // "C:\out".
             m_exportData.ExportFileName = Path.GetFileNameWithoutExtension(path);
             m_exportData.ExportFolder = folder;
-            string xmlFile = MainData.xmlFileName(m_exportData.ExportFolder, Path.GetFileNameWithoutExtension(m_exportData.ExportFileName));
-            string dwgFile = m_exportData.ExportFolder + "\\" + Path.GetFileNameWithoutExtension(m_exportData.ExportFileName) + ".dwg";
+            string xmlFile = MainData.xmlFileName(m_exportData.ExportFolder, m_exportData.ExportFileName);
+            string dwgFile = m_exportData.ExportFolder + "\\" + m_exportData.ExportFileName + ".dwg";
             // An earlier export counts only when both the XML file and the matching .dwg exist;
             // either one alone gives false and a full export.
             m_exportData.XMLExists = (File.Exists(xmlFile) && File.Exists(dwgFile));
@@ -288,10 +288,11 @@ namespace BrareRio.BIMTools.Export2SOFiCAD
             {
                 // save selected settings
                 textBoxTemplate.Text = path;
-                m_exportData.TemplateFile = path;
+                m_exportData.TemplateFolder = Path.GetDirectoryName(path);
+                m_exportData.TemplateFile = Path.GetFileName(path);
                 // The layer file name comes from the export folder and file name, not from the
                 // chosen template path.
-                string newname2 = MainData.LayerFile(m_exportData.ExportFolder, Path.GetFileNameWithoutExtension(m_exportData.ExportFileName), m_languageType);
+                string newname2 = MainData.LayerFile(m_exportData.ExportFolder, m_exportData.ExportFileName, m_languageType);
 
                 modifyLayerMappings(newname2);
 
@@ -357,7 +358,10 @@ namespace BrareRio.BIMTools.Export2SOFiCAD
 
             // Validating on leave refreshes XMLExists and the export type so the radio buttons
             // follow a typed path; an invalid path shows its message each time focus leaves.
+            // Without an earlier export only a full export is possible, so the form takes that type.
             ValidateExportFolder();
+            if (!m_exportData.XMLExists)
+                m_eExportType = m_exportData.ExportType;
             SetVisibility();
         }
     }

@@ -291,9 +291,9 @@ namespace BrareRio.BIMTools.Export2SOFiCAD
 
         public static string xmlFileName( string exportFolder, string exportFileName)
         {
-            // ("C:\out", "plan.dwg") gives "C:\out\plan.xml". The export file's own folder is
-            // ignored.
-            string xmlFileName = exportFolder + "\\"+ Path.GetFileNameWithoutExtension(exportFileName) + ".xml";
+            // ("C:\out", "plan") gives "C:\out\plan.xml"; the name comes without its extension.
+            // The export file's own folder is ignored.
+            string xmlFileName = exportFolder + "\\"+ exportFileName + ".xml";
             return xmlFileName;
         }
 
@@ -308,9 +308,10 @@ namespace BrareRio.BIMTools.Export2SOFiCAD
             string xmlFileName = MainData.xmlFileName(exportFolder, exportFileName);
             if (File.Exists(xmlFileName))
             {
+                XmlReader xmlReader = null;
                 try
                 {                    
-                    XmlReader xmlReader = XmlReader.Create(xmlFileName);
+                    xmlReader = XmlReader.Create(xmlFileName);
                     while (xmlReader.Read())
                     {
                         if (xmlReader.IsStartElement())
@@ -344,6 +345,11 @@ namespace BrareRio.BIMTools.Export2SOFiCAD
                 }
                 catch (System.Exception)
                 {
+                }
+                finally
+                {
+                    if (xmlReader != null)
+                        xmlReader.Close();
                 }
             }
 

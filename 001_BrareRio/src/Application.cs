@@ -674,13 +674,11 @@ namespace BrareRio
                 }
 
                 // DocumentSwitched is raised only after a successful activation, and only when
-                // there was no previous view or the previous view's document has a different
-                // PathName. Switching between views of the same project therefore does not raise
-                // it. Two unsaved documents that share an empty PathName also count as the same
-                // document here.
+                // there was no previous view or the previous view's document is another document.
+                // Switching between views of the same project therefore does not raise it.
                 if (e.Status == EventStatus.Succeeded)
                 {
-                    if (e.PreviousActiveView == null || e.PreviousActiveView.Document.PathName != e.CurrentActiveView.Document.PathName)
+                    if (e.PreviousActiveView == null || !e.PreviousActiveView.Document.Equals(e.CurrentActiveView.Document))
                     {
                         if (DocumentSwitched != null)
                         {

@@ -27,6 +27,13 @@ namespace BrareRio {
         static extern int RegQueryValueEx_DllImport(IntPtr hKey, string lpValueName,
             int lpReserved, out uint lpType, System.Text.StringBuilder lpData, ref uint lpcbData);
 
+
+        /// <summary>
+        /// Imports the RegCloseKey method from the Windows 32 bit API. 
+        /// </summary>
+        [DllImport("advapi32.dll", EntryPoint = "RegCloseKey")]
+        static extern int RegCloseKey_DllImport(IntPtr hKey);
+
         
 
         /// <summary>
@@ -70,14 +77,14 @@ namespace BrareRio {
                         value = sbValue.ToString();
                     }
 
+                    RegCloseKey_DllImport(hSubKey);
                 }
             }
             catch (Exception ex) {
                 throw ex;
             }
 
-            // Returns an empty string when the key or value is missing. The opened key handle is
-            // never closed.
+            // Returns an empty string when the key or value is missing.
             return value;
         }
 
@@ -92,7 +99,7 @@ namespace BrareRio {
             try {
                 // Reads from HKEY_CURRENT_USER through the managed API, not through the 32-bit
                 // HKLM path above.
-                Microsoft.Win32.RegistryKey key = Microsoft.Win32.Registry.CurrentUser.OpenSubKey("Software\\BrareRio\\2012\\General\\Konfiguration");
+                using Microsoft.Win32.RegistryKey key = Microsoft.Win32.Registry.CurrentUser.OpenSubKey("Software\\BrareRio\\2012\\General\\Konfiguration");
                 if (key != null && key.GetValue("Language") != null) {
                     return key.GetValue("Language").ToString();
                 }
@@ -110,7 +117,7 @@ namespace BrareRio {
         public static bool isExperimentalModeEnabled() {
 
             try {
-                Microsoft.Win32.RegistryKey key = Microsoft.Win32.Registry.CurrentUser.OpenSubKey("Software\\BrareRio");
+                using Microsoft.Win32.RegistryKey key = Microsoft.Win32.Registry.CurrentUser.OpenSubKey("Software\\BrareRio");
                 if (key != null && key.GetValue("Experimental") != null) {
 
                     // Note: Key is a String in the registry.

@@ -14,6 +14,9 @@ namespace BrareRio
     [DllImport("advapi32.dll", EntryPoint = "RegQueryValueEx")] //ASCII
     private static extern int RegQueryValueEx_DllImport(IntPtr hKey, string lpValueName, int lpReserved, out uint lpType, System.Text.StringBuilder lpData, ref uint lpcbData);
 
+    [DllImport("advapi32.dll", EntryPoint = "RegCloseKey")]
+    private static extern int RegCloseKey_DllImport(IntPtr hKey);
+
     /// <summary>
     /// Reads a value from the 32-bit view of HKEY_LOCAL_MACHINE.
     /// </summary>
@@ -42,6 +45,7 @@ namespace BrareRio
             // thrown for missing keys.
             sValue = strData.ToString();
           }
+          RegCloseKey_DllImport(iReturn);
         }
       }
       catch (Exception ex)
@@ -55,7 +59,7 @@ namespace BrareRio
     {
       try
       {
-        RegistryKey key = Microsoft.Win32.Registry.CurrentUser.OpenSubKey(@"Software\BrareRio\2012\General\Konfiguration");
+        using RegistryKey key = Microsoft.Win32.Registry.CurrentUser.OpenSubKey(@"Software\BrareRio\2012\General\Konfiguration");
         if (key != null && key.GetValue("Language") != null)
           return key.GetValue("Language").ToString();
 
@@ -73,7 +77,7 @@ namespace BrareRio
     {
       try
       {
-        RegistryKey key = Microsoft.Win32.Registry.CurrentUser.OpenSubKey(@"Software\BrareRio");
+        using RegistryKey key = Microsoft.Win32.Registry.CurrentUser.OpenSubKey(@"Software\BrareRio");
         if (key != null && key.GetValue("Experimental") != null)
         {
           var kv = key.GetValueKind("Experimental");

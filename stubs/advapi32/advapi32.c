@@ -1,4 +1,4 @@
-/* Stand-in for the two Windows registry calls that BrareRio.Registry.GetKeyValue32 makes through
+/* Stand-in for the three Windows registry calls that BrareRio.Registry.GetKeyValue32 makes through
  * P/Invoke (advapi32.dll). Mono loads it as libadvapi32.so. It reads the store that Mono's
  * Microsoft.Win32.Registry writes: for HKEY_LOCAL_MACHINE,
  * /etc/mono/registry/LocalMachine/<lower-case key path>/values.xml. Only string values are read. */
@@ -103,5 +103,12 @@ int RegQueryValueEx(const char *hKey, const char *valueName, int reserved, unsig
   }
   *cbData = needed;
   free(value);
+  return ERROR_SUCCESS;
+}
+
+/* Frees the handle that RegOpenKeyEx gave. */
+int RegCloseKey(char *hKey)
+{
+  free(hKey);
   return ERROR_SUCCESS;
 }

@@ -133,6 +133,7 @@ namespace Lib001Tests
       var ground = new Plane(XYZ.BasisZ, XYZ.Zero);
       Assert.True(CurveGeometryHelper.intersectsPlane(Create.NewLine(P(0, 0, -1), P(0, 0, 1), true), ground));
       Assert.False(CurveGeometryHelper.intersectsPlane(Create.NewLine(P(0, 0, 3), P(0, 1, 4), true), ground));
+      Assert.True(CurveGeometryHelper.intersectsPlane(Create.NewLine(P(0, 0, 1e-12), P(1, 0, 1), true), ground));
 
       var doc = new Document(Host.App, "/tmp/projection.rvt");
       var flat = (Line)CurveGeometryHelper.orthoProjectIntoPlane(Create.NewLine(P(0, 0, 5), P(3, 4, 6), true), ground, doc);

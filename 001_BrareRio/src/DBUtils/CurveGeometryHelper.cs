@@ -744,11 +744,11 @@ namespace BrareRio.DBUtils
 
       Application.instance().logWarning("Perfomrance wrning. Calling Curve.Tessellate().");
       IList<XYZ> pts = curve.Tessellate();
-      // Sign gives -1, 0 or 1, so a tessellation point exactly on the plane starts as 0 and any
-      // later nonzero distance counts as a sign change.
+      // Sign gives -1, 0 or 1. The loop starts at the first point too, so a curve that starts on
+      // the plane within the tolerance counts as intersecting it.
       int lastDistanceSign = SystemMath.Sign(GeometryHelper.distanceToPlane(plane, pts[0]));
 
-      for (int i = 1; i < pts.Count; ++i)
+      for (int i = 0; i < pts.Count; ++i)
       {
         double distance = GeometryHelper.distanceToPlane(plane, pts[i]);
 

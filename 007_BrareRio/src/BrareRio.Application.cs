@@ -261,11 +261,10 @@ namespace BrareRio
       // Only a completed activation can signal a document switch.
       if (e.Status == EventStatus.Succeeded)
       {
-        // A switch is a first view (no previous one) or a different document path, so changing
-        // views inside one document raises nothing. Two unsaved documents both with an empty path
-        // compare equal and raise nothing.
+        // A switch is a first view (no previous one) or another document, so changing
+        // views inside one document raises nothing.
         if (e.PreviousActiveView == null
-        || e.PreviousActiveView.Document.PathName != e.CurrentActiveView.Document.PathName)
+        || !e.PreviousActiveView.Document.Equals(e.CurrentActiveView.Document))
         {
           // The sender is cast to UIApplication, so this assumes Revit raised the event from its
           // UI application; another sender type throws an InvalidCastException.

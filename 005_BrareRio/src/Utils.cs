@@ -99,9 +99,10 @@ namespace BrareRio
 		/// <returns></returns>
 		public static string findfile_or(string fn, string defaultFn)
 		{
+			string file = null;
 			try
 			{
-				var file = Autodesk.AutoCAD.DatabaseServices.HostApplicationServices.Current.FindFile(
+				file = Autodesk.AutoCAD.DatabaseServices.HostApplicationServices.Current.FindFile(
 					fn,
 					null,
 					Autodesk.AutoCAD.DatabaseServices.FindFileHint.Default);
@@ -122,8 +123,8 @@ namespace BrareRio
 			catch (Exception)
 			{
 				// Callers that pass an empty default can test the result's length to detect a
-				// missing file.
-				return defaultFn;
+				// missing file. A file found before the exception (from logging) is still returned.
+				return string.IsNullOrEmpty(file) ? defaultFn : file;
 			}
 		}
 	}

@@ -249,7 +249,7 @@ namespace BrareRio
 						"(command \"_browser\" \"http://www.vendor-de.example/infoportal\") ",
 						languageID == 1 ? "Open BrareRio Info Portal" : @"Öffnet das BrareRio Infoportal...",
 						Utils.findfile_or("16_infoportal.bmp", strPathToBitmaps + "16_infoportal.bmp"),
-						Utils.findfile_or("16_infoportal.bmp", strPathToBitmaps + "16_infoportal.bmp")
+						Utils.findfile_or("32_infoportal.bmp", strPathToBitmaps + "32_infoportal.bmp")
 						);
 					cs.MenuGroup.MacroGroups[0].AddMacro(mmInfoportal);
 					var rcbInfoportal = new Autodesk.AutoCAD.Customization.RibbonCommandButton(qatSplitButton);
@@ -291,6 +291,15 @@ namespace BrareRio
 					// on the support paths.
 					if ((Utils.findfile_or("sofiplus.htm", "").Length > 0) || (Utils.findfile_or("sofiplus-x.htm", "").Length > 0))
 					{
+						foreach (Autodesk.AutoCAD.Customization.MenuMacro menu in cs.MenuGroup.MacroGroups[0].MenuMacros)
+						{
+							if (menu.ElementID == "ID_BRARERIO_SETTINGS_PROJECT")
+							{
+								Utils.WriteMessage($"Found + Erase: {menu.ElementID}");
+								cs.MenuGroup.MacroGroups[0].MenuMacros.Remove(menu);
+								break;
+							}
+						}
 						// ID STRING,             NAME, MACRO, HELPSTRING
 						var mmProject = new Autodesk.AutoCAD.Customization.MenuMacro("ID_BRARERIO_SETTINGS_PROJECT",
 							languageID == 1 ? "Project Options" : "Projektoptionen",
@@ -312,6 +321,15 @@ namespace BrareRio
 					{
 						// manuals
 
+						foreach (Autodesk.AutoCAD.Customization.MenuMacro menu in cs.MenuGroup.MacroGroups[0].MenuMacros)
+						{
+							if (menu.ElementID == "ID_BRARERIO_MANUALS")
+							{
+								Utils.WriteMessage($"Found + Erase: {menu.ElementID}");
+								cs.MenuGroup.MacroGroups[0].MenuMacros.Remove(menu);
+								break;
+							}
+						}
 						// ID STRING,             NAME, MACRO, HELPSTRING
 						var mmManuals = new Autodesk.AutoCAD.Customization.MenuMacro("ID_BRARERIO_MANUALS",
 							languageID == 1 ? "Open manuals ..." : "Handbücher anzeigen ...",
@@ -329,6 +347,15 @@ namespace BrareRio
 					{
 						// logfiles
 
+						foreach (Autodesk.AutoCAD.Customization.MenuMacro menu in cs.MenuGroup.MacroGroups[0].MenuMacros)
+						{
+							if (menu.ElementID == "ID_BRARERIO_LOGFILES")
+							{
+								Utils.WriteMessage($"Found + Erase: {menu.ElementID}");
+								cs.MenuGroup.MacroGroups[0].MenuMacros.Remove(menu);
+								break;
+							}
+						}
 						// ID STRING,             NAME, MACRO, HELPSTRING
 						var mmLogfiles = new Autodesk.AutoCAD.Customization.MenuMacro("ID_BRARERIO_LOGFILES",
 							languageID == 1 ? "Open log files ..." : "Logdateien anzeigen ...",

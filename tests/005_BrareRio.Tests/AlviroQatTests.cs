@@ -78,6 +78,8 @@ namespace BrareRio.Tests
             var macros = cs.MenuGroup.MacroGroups[0].MenuMacros;
             Assert.Equal("BrareRio Homepage", macros.Single(m => m.ElementID == "ID_BRARERIO_WEBSITE").macro.Name);
             Assert.Single(macros, m => m.ElementID == "ID_BRARERIO_DIAGNOSIS");
+            Assert.Single(macros, m => m.ElementID == "ID_BRARERIO_MANUALS");
+            Assert.Single(macros, m => m.ElementID == "ID_BRARERIO_LOGFILES");
         }
 
         [Fact]
@@ -89,8 +91,10 @@ namespace BrareRio.Tests
             string file = WriteCuix(Cuix);
             Run(file, support);
 
-            string[] items = SplitButtonItems(new CustomizationSection(file), "QAT_2");
+            var cs = new CustomizationSection(file);
+            string[] items = SplitButtonItems(cs, "QAT_2");
             Assert.Equal(Buttons.Take(7).Concat(new[] { "ID_BRARERIO_SETTINGS_PROJECT" }).Concat(Buttons.Skip(7)), items);
+            Assert.Single(cs.MenuGroup.MacroGroups[0].MenuMacros, m => m.ElementID == "ID_BRARERIO_SETTINGS_PROJECT");
         }
 
         [Fact]

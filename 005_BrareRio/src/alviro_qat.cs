@@ -23,7 +23,7 @@ namespace BrareRio
 		public void updateQuickAccessToolbar()
 		{
 			// An empty answer ends the command before any file is opened or saved.
-			string cuix = ed.GetString("CUIX file to modify: ").StringResult;
+			string cuix = ed.GetString(new PromptStringOptions("CUIX file to modify: ") { AllowSpaces = true }).StringResult;
 			if (cuix.Length == 0)
 			{
 				Utils.WriteMessage($"[alvirox_qat] Nothing to do.\n");

@@ -32,7 +32,7 @@ namespace BrareRio
         [CommandMethod("SOFADJUSTCUIX_IMPL")]
         public void adjustVisibilityCUIX_impl()
         {
-            string strFileName = ed.GetString("Specify cuix file to adjust visibility:").StringResult;
+            string strFileName = ed.GetString(new PromptStringOptions("Specify cuix file to adjust visibility:") { AllowSpaces = true }).StringResult;
             string strModules = ed.GetString("Specify modules to activate (Separated by ','):").StringResult;
             adjustVisibilityCUIX(strFileName, strModules);
         }
@@ -219,9 +219,9 @@ namespace BrareRio
             [CommandMethod("SOFCLONECUIX_IMPL")]
         public void cloneCUIX()
         {
-            string strSourceCUIXFile = ed.GetString("Specify base cuix file:").StringResult;
-            string strTargetCUIXFile = ed.GetString("Specify cuix file to modify:").StringResult;
-            string strCUIXPath = ed.GetString("Specify path to cuixfiles:").StringResult;
+            string strSourceCUIXFile = ed.GetString(new PromptStringOptions("Specify base cuix file:") { AllowSpaces = true }).StringResult;
+            string strTargetCUIXFile = ed.GetString(new PromptStringOptions("Specify cuix file to modify:") { AllowSpaces = true }).StringResult;
+            string strCUIXPath = ed.GetString(new PromptStringOptions("Specify path to cuixfiles:") { AllowSpaces = true }).StringResult;
             // A trailing "/" is appended so that the fixed partial file name can be concatenated
             // straight onto the path.
             if (!strCUIXPath.EndsWith("/"))
@@ -500,12 +500,12 @@ namespace BrareRio
                     // cloning the whole stuff
                     bRes = cloneWorkSpace(cuiCloneInto, cuiCloneFrom, strWSName, WSNameClassic);
 
-                    // A failed workspace clone stops the loop and leaves bRes false, so nothing is
+                    // A failed workspace clone ends the merge here and returns false, so nothing is
                     // saved for this run.
                     if (!bRes)
                     {
                         WriteMessage("SEVERE ERROR: Error cloning workspace '" + strWSName + "' from '" + strCUIFile + "'.");
-                        break;
+                        return false;
                     }
 
 
@@ -582,6 +582,7 @@ namespace BrareRio
             {
                 WriteMessage("----- Severe Error:");
                 WriteMessage(ex.Message);
+                bRes = false;
             }
             finally
             {
@@ -589,8 +590,8 @@ namespace BrareRio
             }
 
 
-            // Saving happens only on success. An exception caught above leaves bRes at its last
-            // value, and that value decides whether the partly merged file is written.
+            // Saving happens only on success. An exception caught above sets bRes false, so a
+            // partly merged file is not written.
             if (bRes)
             {
                 // Workaround for CUIX->CUI problem - but only useful in CUI context

@@ -52,9 +52,12 @@ namespace BrareRio.Tests
             return output.ToString();
         }
 
+        /// <summary>
+        /// Writes the file under a name that holds a space, as names typed at the prompt may.
+        /// </summary>
         static string WriteCuix(string xml)
         {
-            string file = Path.GetTempFileName();
+            string file = Path.Combine(Path.GetTempPath(), "qat " + Guid.NewGuid().ToString("N") + ".cuix");
             File.WriteAllText(file, xml);
             return file;
         }

@@ -104,9 +104,12 @@ namespace BrareRio.Tests
             return output.ToString();
         }
 
+        /// <summary>
+        /// A new folder whose name holds a space, as file names typed at the prompts may.
+        /// </summary>
         static string NewFolder()
         {
-            string folder = Path.Combine(Path.GetTempPath(), "acad_" + Guid.NewGuid().ToString("N"));
+            string folder = Path.Combine(Path.GetTempPath(), "acad " + Guid.NewGuid().ToString("N"));
             Directory.CreateDirectory(folder);
             return folder;
         }
@@ -179,6 +182,26 @@ namespace BrareRio.Tests
             var names = new StringCollection();
             new alviro().getWrkSpaceNames(target, names);
             Assert.Equal(4, names.Count);
+        }
+
+        [Fact]
+        public void CloneCUIX_FailedMergeIsNotSaved()
+        {
+            string folder = NewFolder();
+            File.WriteAllText(Path.Combine(folder, "brarerio.cuix"), BrarerioCuix);
+            string target = Path.Combine(folder, "main.cuix");
+
+            // The workspace 'SOFiCAD' is there already, so cloning it fails.
+            string withWorkspace = MainCuix.Replace("</Customization>", "<Workspace Name='SOFiCAD' /></Customization>");
+            File.WriteAllText(target, withWorkspace);
+            Assert.Contains("ERROR: Failed.", Run(a => a.cloneCUIX(), "", target, folder));
+            Assert.Equal(withWorkspace, File.ReadAllText(target));
+
+            // The workspaces clone, then merging ribbon panels into a file without any throws.
+            string withoutPanels = MainCuix.Replace("<RibbonPanelSource ElementID='PNL' />", "");
+            File.WriteAllText(target, withoutPanels);
+            Assert.Contains("ERROR: Failed.", Run(a => a.cloneCUIX(), "", target, folder));
+            Assert.Equal(withoutPanels, File.ReadAllText(target));
         }
     }
 }

@@ -84,9 +84,11 @@ namespace BrareRio
             {   
                 //close transaction
                 if( tr != null ) tr.Commit();
+                if( tr != null ) tr.Dispose();
             }
-            // Reached only after an exception was caught.
-            return true;
+            // Reached only after an exception was caught; the selection is unchecked, so the tab
+            // stays hidden.
+            return false;
         }
 
         public static bool ShowMyTab3PointAngularDimension(object selObj, string type)
@@ -163,8 +165,9 @@ namespace BrareRio
             {
                 //close transaction
                 if (tr != null) tr.Commit();
+                if (tr != null) tr.Dispose();
             }
-            return true;
+            return false;
         }
 
         public static bool ShowMyTabAcDbAlignedDimension(object selObj, string type)
@@ -245,8 +248,9 @@ namespace BrareRio
             {
                 //close transaction
                 if (tr != null) tr.Commit();
+                if (tr != null) tr.Dispose();
             }
-            return true;
+            return false;
         }
 
         public static bool ShowMyTabBlock(object selObj, string type)
@@ -329,8 +333,9 @@ namespace BrareRio
             {
                 //close transaction
                 if (tr != null) tr.Commit();
+                if (tr != null) tr.Dispose();
             }
-            return true;
+            return false;
         }
 
         /// <summary>
@@ -354,11 +359,13 @@ namespace BrareRio
                 {
                     // Only the first 16-bit integer counts, and any later ones are ignored. The
                     // cast unboxes the stored short.
+                    dataBuf.Dispose();
                     return (short)(val.Value);
                 }
             }
 
             // Extended data with no 16-bit integer is treated the same as having no extended data.
+            dataBuf.Dispose();
             return -1;
         }
 

@@ -61,7 +61,7 @@ namespace Autodesk.AutoCAD.DatabaseServices
     /// <summary>
     /// Objects live in memory and are only read, so committing has nothing to write back.
     /// </summary>
-    public class Transaction
+    public class Transaction : IDisposable
     {
         public DBObject GetObject(ObjectId id, OpenMode mode)
         {
@@ -69,6 +69,10 @@ namespace Autodesk.AutoCAD.DatabaseServices
         }
 
         public void Commit()
+        {
+        }
+
+        public void Dispose()
         {
         }
     }
@@ -137,7 +141,7 @@ namespace Autodesk.AutoCAD.DatabaseServices
         public object Value { get; }
     }
 
-    public class ResultBuffer
+    public class ResultBuffer : IDisposable
     {
         readonly TypedValue[] m_values;
 
@@ -149,6 +153,10 @@ namespace Autodesk.AutoCAD.DatabaseServices
         public ResultBufferEnumerator GetEnumerator()
         {
             return new ResultBufferEnumerator(m_values);
+        }
+
+        public void Dispose()
+        {
         }
     }
 

@@ -38,8 +38,8 @@ namespace BrareRio.Tests
             Assert.False(ContextualUI.ShowMyTab(Empty, "AcDbLine"));
             // An object of another drawing is skipped.
             Assert.True(ContextualUI.ShowMyTab(new Selection(new Database().Add(new DBObject("AcDbCircle"))), "AcDbLine"));
-            // A selection of the wrong type ends in the exception handler, which shows the tab.
-            Assert.True(ContextualUI.ShowMyTab("not a selection", "AcDbLine"));
+            // A selection of the wrong type ends in the exception handler, which hides the tab.
+            Assert.False(ContextualUI.ShowMyTab("not a selection", "AcDbLine"));
         }
 
         [Fact]

@@ -432,7 +432,6 @@ namespace BrareRio.BIMTools.Export2SOFiCAD
                     LanguageType lang = CommandData.Application.Application.Language;
 
 
-                    xmlTextWriter = null;
                     Transaction tran = new Transaction(m_activeDoc);
                     Settings settings = m_activeDoc.Settings;
                     Categories cats = settings.Categories;

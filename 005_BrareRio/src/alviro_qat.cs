@@ -402,19 +402,19 @@ namespace BrareRio
 				// we assume that the file has been copied already into the temp directory and that such directory
 				// is included in searchpaths - so we just look it up!
 				// ACAD command '_BROWSER' we need the path prefix anyways - so this seems to be the safest way...
-				string foundedLogfile = Autodesk.AutoCAD.DatabaseServices.HostApplicationServices.Current.FindFile(logfile, null,
+				string foundLogfile = Autodesk.AutoCAD.DatabaseServices.HostApplicationServices.Current.FindFile(logfile, null,
 					Autodesk.AutoCAD.DatabaseServices.FindFileHint.Default);
 				// Example: "calc.log" becomes the ID "ID_BRARERIO_HTM_CALC".
 				string macroName = "ID_BRARERIO_HTM_" + System.IO.Path.GetFileNameWithoutExtension(logfile).ToUpper();
 
-				if (foundedLogfile.Length > 0)
+				if (foundLogfile.Length > 0)
 				{
 					// Backslashes become forward slashes so that the path is not read as escape
 					// sequences inside the LISP string of the macro.
-					foundedLogfile = foundedLogfile.Replace('\\', '/');
+					foundLogfile = foundLogfile.Replace('\\', '/');
 					// ID STRING,         NAME,               MACRO,             HELPSTRING
 					var mm = new Autodesk.AutoCAD.Customization.MenuMacro(macroName, programName + " Log File",
-							"(command \"_browser\" \"" + foundedLogfile + "\")",
+							"(command \"_browser\" \"" + foundLogfile + "\")",
 							"Open " + programName + " Log File",
 							Utils.findfile_or("logfile_small.bmp", "logfile_small.bmp"),
 							Utils.findfile_or("logfile_large.bmp", "logfile_large.bmp"));

@@ -760,7 +760,7 @@ namespace BrareRio
                 // CLONE FROM SOURCE
 
 
-                Workspace workspaceToClonFrom = cuiCloneFrom.getWorkspace(workspaceToClone);
+                Workspace workspaceToCloneFrom = cuiCloneFrom.getWorkspace(workspaceToClone);
                 ContainerCloneAction action = ContainerCloneAction.CreateNew;
 
 
@@ -768,7 +768,7 @@ namespace BrareRio
 
                 // The clone is placed relative to the first workspace in the target. With action
                 // set to CreateNew, the clone gets a new element instead of replacing a match.
-                Workspace cloned = workspaceListFrom.Clone(workspaceToClonFrom, posWorkspace, ref action);
+                Workspace cloned = workspaceListFrom.Clone(workspaceToCloneFrom, posWorkspace, ref action);
 
 
 
@@ -792,16 +792,16 @@ namespace BrareRio
                 WSRibbonRoot wsBase_ribbonRoot = wsBase.WorkspaceRibbonRoot;
                 WSRibbonRoot wsClone_ribbonRoot = wsClone.WorkspaceRibbonRoot;
 
-                WriteMessage("\nINFO: ToClone (" + workspaceToClonFrom.Name + ") (BrareRio merge source)");
-                foreach (WSRibbonTabSourceReference tabRef in workspaceToClonFrom.WorkspaceRibbonRoot.WorkspaceTabs)
+                WriteMessage("\nINFO: ToClone (" + workspaceToCloneFrom.Name + ") (BrareRio merge source)");
+                foreach (WSRibbonTabSourceReference tabRef in workspaceToCloneFrom.WorkspaceRibbonRoot.WorkspaceTabs)
                 {
                     WriteMessage("  INFO: WSRibTabSrcRef ElementID='" + ((CustomizationElement)tabRef).ElementID + "' TabId='" + tabRef.TabId + "'");
                 }
-                foreach (WorkspaceToolbar tabRef in workspaceToClonFrom.WorkspaceToolbars)
+                foreach (WorkspaceToolbar tabRef in workspaceToCloneFrom.WorkspaceToolbars)
                 {
                     WriteMessage("  INFO: WSToolbar ElementID='" + ((CustomizationElement)tabRef).ElementID + "' ToolbarId='" + tabRef.ToolbarId + "'");
                 }
-                foreach (WorkspacePopMenu tabRef in workspaceToClonFrom.WorkspacePopMenus)
+                foreach (WorkspacePopMenu tabRef in workspaceToCloneFrom.WorkspacePopMenus)
                 {
                     WriteMessage("  INFO: WSPopMenu ElementID='" + ((CustomizationElement)tabRef).ElementID + "' PopMenuID='" + tabRef.PopMenuID + "'");
                 }

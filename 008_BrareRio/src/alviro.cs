@@ -746,11 +746,11 @@ namespace BrareRio
 
                 // What does exist?
 
-                WorkspaceCollection workspaceListFrom = cuiCloneInto.Workspaces;
+                WorkspaceCollection workspaceListInto = cuiCloneInto.Workspaces;
 
                 // The clone is created as a new workspace with the same name, so an existing one
                 // of that name makes the whole clone fail instead of being merged or duplicated.
-                if (-1 != workspaceListFrom.IndexOfWorkspaceName(workspaceToClone))
+                if (-1 != workspaceListInto.IndexOfWorkspaceName(workspaceToClone))
                 {
                     WriteMessage("ERROR: Workspace '" + workspaceToClone + "' does already exist (unexpectedly)!");
                     return false;
@@ -764,11 +764,11 @@ namespace BrareRio
                 ContainerCloneAction action = ContainerCloneAction.CreateNew;
 
 
-                Workspace posWorkspace = workspaceListFrom[0];
+                Workspace posWorkspace = workspaceListInto[0];
 
                 // The clone is placed relative to the first workspace in the target. With action
                 // set to CreateNew, the clone gets a new element instead of replacing a match.
-                Workspace cloned = workspaceListFrom.Clone(workspaceToCloneFrom, posWorkspace, ref action);
+                Workspace cloned = workspaceListInto.Clone(workspaceToCloneFrom, posWorkspace, ref action);
 
 
 
@@ -781,9 +781,9 @@ namespace BrareRio
 
                 // find AutoCAD Classic workspace searching in German and English
                 // We search the un cloned because the cloned has no tabs....
-                int idxBase = workspaceListFrom.IndexOfWorkspaceName(workspaceToIntegrate);
+                int idxBase = workspaceListInto.IndexOfWorkspaceName(workspaceToIntegrate);
 
-                Workspace wsBase = workspaceListFrom[idxBase];
+                Workspace wsBase = workspaceListInto[idxBase];
                 Workspace wsClone = cloned;
 
                 WriteMessage("----------------------------------------------------------");

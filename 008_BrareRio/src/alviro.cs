@@ -746,11 +746,11 @@ namespace BrareRio
 
                 // What does exist?
 
-                WorkspaceCollection workspaceListFrom = cuiCloneInto.Workspaces;
+                WorkspaceCollection workspaceListInto = cuiCloneInto.Workspaces;
 
                 // The clone is created as a new workspace with the same name, so an existing one
                 // of that name makes the whole clone fail instead of being merged or duplicated.
-                if (-1 != workspaceListFrom.IndexOfWorkspaceName(workspaceToClone))
+                if (-1 != workspaceListInto.IndexOfWorkspaceName(workspaceToClone))
                 {
                     WriteMessage("ERROR: Workspace '" + workspaceToClone + "' does already exist (unexpectedly)!");
                     return false;
@@ -760,15 +760,15 @@ namespace BrareRio
                 // CLONE FROM SOURCE
 
 
-                Workspace workspaceToClonFrom = cuiCloneFrom.getWorkspace(workspaceToClone);
+                Workspace workspaceToCloneFrom = cuiCloneFrom.getWorkspace(workspaceToClone);
                 ContainerCloneAction action = ContainerCloneAction.CreateNew;
 
 
-                Workspace posWorkspace = workspaceListFrom[0];
+                Workspace posWorkspace = workspaceListInto[0];
 
                 // The clone is placed relative to the first workspace in the target. With action
                 // set to CreateNew, the clone gets a new element instead of replacing a match.
-                Workspace cloned = workspaceListFrom.Clone(workspaceToClonFrom, posWorkspace, ref action);
+                Workspace cloned = workspaceListInto.Clone(workspaceToCloneFrom, posWorkspace, ref action);
 
 
 
@@ -781,9 +781,9 @@ namespace BrareRio
 
                 // find AutoCAD Classic workspace searching in German and English
                 // We search the un cloned because the cloned has no tabs....
-                int idxBase = workspaceListFrom.IndexOfWorkspaceName(workspaceToIntegrate);
+                int idxBase = workspaceListInto.IndexOfWorkspaceName(workspaceToIntegrate);
 
-                Workspace wsBase = workspaceListFrom[idxBase];
+                Workspace wsBase = workspaceListInto[idxBase];
                 Workspace wsClone = cloned;
 
                 WriteMessage("----------------------------------------------------------");
@@ -792,16 +792,16 @@ namespace BrareRio
                 WSRibbonRoot wsBase_ribbonRoot = wsBase.WorkspaceRibbonRoot;
                 WSRibbonRoot wsClone_ribbonRoot = wsClone.WorkspaceRibbonRoot;
 
-                WriteMessage("\nINFO: ToClone (" + workspaceToClonFrom.Name + ") (BrareRio merge source)");
-                foreach (WSRibbonTabSourceReference tabRef in workspaceToClonFrom.WorkspaceRibbonRoot.WorkspaceTabs)
+                WriteMessage("\nINFO: ToClone (" + workspaceToCloneFrom.Name + ") (BrareRio merge source)");
+                foreach (WSRibbonTabSourceReference tabRef in workspaceToCloneFrom.WorkspaceRibbonRoot.WorkspaceTabs)
                 {
                     WriteMessage("  INFO: WSRibTabSrcRef ElementID='" + ((CustomizationElement)tabRef).ElementID + "' TabId='" + tabRef.TabId + "'");
                 }
-                foreach (WorkspaceToolbar tabRef in workspaceToClonFrom.WorkspaceToolbars)
+                foreach (WorkspaceToolbar tabRef in workspaceToCloneFrom.WorkspaceToolbars)
                 {
                     WriteMessage("  INFO: WSToolbar ElementID='" + ((CustomizationElement)tabRef).ElementID + "' ToolbarId='" + tabRef.ToolbarId + "'");
                 }
-                foreach (WorkspacePopMenu tabRef in workspaceToClonFrom.WorkspacePopMenus)
+                foreach (WorkspacePopMenu tabRef in workspaceToCloneFrom.WorkspacePopMenus)
                 {
                     WriteMessage("  INFO: WSPopMenu ElementID='" + ((CustomizationElement)tabRef).ElementID + "' PopMenuID='" + tabRef.PopMenuID + "'");
                 }

@@ -187,8 +187,7 @@ namespace BrareRio.DBUtils
 
         foreach (double u in entry.Value) // Ordering is done automaticaly by the SortedSet<> ...
         {
-          double _u = (double)u;
-          orderedContainer[entry.Key].Add(_u);
+          orderedContainer[entry.Key].Add(u);
         }
       }
 
@@ -300,9 +299,7 @@ namespace BrareRio.DBUtils
                 // off.
                 foreach (double u in paramersOnTestLine)
                 {
-                  double _u = (double)u;
-
-                  if (Math.isEqual(_u, parameter))
+                  if (Math.isEqual(u, parameter))
                   {
                     isDuplicate = true;
                     break;

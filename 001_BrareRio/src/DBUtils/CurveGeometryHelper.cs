@@ -262,7 +262,7 @@ namespace BrareRio.DBUtils
 
       // Now just find all intersections of the test line with the curves of
       // the region boundary ...
-      List<double> paramersOnTestLine = new List<double>();
+      List<double> parametersOnTestLine = new List<double>();
 
       foreach (Curve curve in region)
       {
@@ -297,7 +297,7 @@ namespace BrareRio.DBUtils
                 // A crossing at a shared vertex is reported by both adjacent curves; merging
                 // parameters within tolerance counts it once, so the odd/even test is not thrown
                 // off.
-                foreach (double u in paramersOnTestLine)
+                foreach (double u in parametersOnTestLine)
                 {
                   if (Math.isEqual(u, parameter))
                   {
@@ -308,7 +308,7 @@ namespace BrareRio.DBUtils
 
                 if (!isDuplicate)
                 {
-                  paramersOnTestLine.Add(parameter);
+                  parametersOnTestLine.Add(parameter);
                 }
               }
             } break;
@@ -338,7 +338,7 @@ namespace BrareRio.DBUtils
 
       // The point is inside the region boundary if the number of intersections
       // with its boundary is odd:
-      return paramersOnTestLine.Count % 2 == 1;
+      return parametersOnTestLine.Count % 2 == 1;
     }
 
 

@@ -429,7 +429,7 @@ namespace BrareRio.DBUtils {
                     // Check whether a 'ray' (orthogonal to the bb-face) passing through the center of the face 
                     // intersects the face.
 
-                    if(isNearesIntersectedFace(doc, view, element, plane, face)) {
+                    if(isNearestIntersectedFace(doc, view, element, plane, face)) {
                         outerFaces.Add(face);
                         // A face is added once, at the first bounding plane that accepts it, so it
                         // never appears twice.
@@ -441,7 +441,7 @@ namespace BrareRio.DBUtils {
             return outerFaces;
         }
 
-        private static bool isNearesIntersectedFace(Document doc, View3D view, Element element, Plane boundingPlane, Face face) {
+        private static bool isNearestIntersectedFace(Document doc, View3D view, Element element, Plane boundingPlane, Face face) {
 
             if (face.Reference == null)
                 return false;

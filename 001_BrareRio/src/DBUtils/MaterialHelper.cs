@@ -231,8 +231,8 @@ namespace BrareRio.DBUtils
             {
                 // The collector is chosen from the material's structural data, and any exception
                 // from it becomes false.
-                detail.MaterialPropertyCollector colector = detail.MaterialPropertyCollector.createCollector(material);
-                return colector.collect(out properties);
+                detail.MaterialPropertyCollector collector = detail.MaterialPropertyCollector.createCollector(material);
+                return collector.collect(out properties);
             }
             catch (Exception e)
             {

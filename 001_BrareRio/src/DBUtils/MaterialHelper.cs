@@ -93,11 +93,11 @@ namespace BrareRio.DBUtils
                     {
                         // With exactly one face material the answer is unambiguous; two or more
                         // are left for the last step below.
-                        foreach (Material val in materials)
+                        foreach (Material material in materials)
                         {
-                            if (val != null)
+                            if (material != null)
                             {
-                                return val.Id;
+                                return material.Id;
                             }
                         }
                     }
@@ -122,12 +122,12 @@ namespace BrareRio.DBUtils
                     }
                 }
 
-                IList<Parameter> paramElems1 = findMaterialParameters(elem);
-                foreach (Parameter param1 in paramElems1)
+                IList<Parameter> instanceParamElems = findMaterialParameters(elem);
+                foreach (Parameter instanceParam in instanceParamElems)
                 {
-                    if (param1.AsElementId() != ElementId.InvalidElementId)
+                    if (instanceParam.AsElementId() != ElementId.InvalidElementId)
                     {
-                        return param1.AsElementId();
+                        return instanceParam.AsElementId();
                     }
                 }
             }
@@ -151,11 +151,11 @@ namespace BrareRio.DBUtils
                     // This warning is logged before the first entry is chosen, so it appears even
                     // when the choice ends up arbitrary.
                     Application.instance().logWarning(string.Format("Multiple materials found for element {0}", elem.Id));
-                    foreach (Material val2 in materials)
+                    foreach (Material material in materials)
                     {
-                        if (val2 != null)
+                        if (material != null)
                         {
-                            return val2.Id;
+                            return material.Id;
                         }
                     }
                 }
@@ -246,10 +246,10 @@ namespace BrareRio.DBUtils
         {
             if (elem != null && elem.Category != null)
             {
-                Autodesk.Revit.DB.Material val = elem.Category.Material;
-                if (val != null)
+                Autodesk.Revit.DB.Material material = elem.Category.Material;
+                if (material != null)
                 {
-                    return val.Id;
+                    return material.Id;
                 }
             }
             return ElementId.InvalidElementId;

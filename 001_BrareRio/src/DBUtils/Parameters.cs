@@ -698,14 +698,14 @@ namespace BrareRio.DBUtils
                 return AnalyticalProjectionType.Off;
 
             // This direction runs from the analytical surface into the physical body.
-            XYZ pfPoint = (pfPoints[0] - normPoint).Normalize();
-            Debug.rvt_assert((pfPoint.IsZeroLength() == false));
-            if (pfPoint.IsZeroLength())
+            XYZ pfDirection = (pfPoints[0] - normPoint).Normalize();
+            Debug.rvt_assert((pfDirection.IsZeroLength() == false));
+            if (pfDirection.IsZeroLength())
                 return AnalyticalProjectionType.Off;
 
             // When the body lies more than 90 degrees from up, it sits below the surface, so the
             // analytical surface is on top.
-            if (BrareRio.Utils.Math.isGreater(pfPoint.AngleTo(upVector), 0.5 * System.Math.PI))
+            if (BrareRio.Utils.Math.isGreater(pfDirection.AngleTo(upVector), 0.5 * System.Math.PI))
                 return AnalyticalProjectionType.Top;
             else
                 return AnalyticalProjectionType.Bottom;

@@ -282,8 +282,8 @@ namespace BrareRio.BIMTools.Export2SOFiCAD
         public static void Export2DPoint(String name, UV pt, XmlTextWriter w, NumberFormatInfo nfi, DisplayUnitType dtup = DisplayUnitType.DUT_METERS )
         {
             w.WriteStartElement(name);
-            w.WriteElementString("X", Unit.CovertFromAPI(dtup, pt.U).ToString("F", nfi));
-            w.WriteElementString("Y", Unit.CovertFromAPI(dtup, pt.V).ToString("F", nfi));
+            w.WriteElementString("X", Unit.ConvertFromAPI(dtup, pt.U).ToString("F", nfi));
+            w.WriteElementString("Y", Unit.ConvertFromAPI(dtup, pt.V).ToString("F", nfi));
             w.WriteEndElement();
         }
         #endregion

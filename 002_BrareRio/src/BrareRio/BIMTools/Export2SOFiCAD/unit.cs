@@ -11,7 +11,7 @@ namespace BrareRio.BIMTools.Export2SOFiCAD
         /// <summary>
         /// Feet to the target unit, e.g. 2 ft to millimeters gives 609.6.
         /// </summary>
-        public static double CovertFromAPI(DisplayUnitType to, double value)
+        public static double ConvertFromAPI(DisplayUnitType to, double value)
         {
             // assume value is in feet
             return value = value * ImperialDutRatio(to);
@@ -20,7 +20,7 @@ namespace BrareRio.BIMTools.Export2SOFiCAD
         /// <summary>
         /// Target unit back to feet, e.g. 304.8 mm gives 1.
         /// </summary>
-        public static double CovertToAPI(double value, DisplayUnitType from)
+        public static double ConvertToAPI(double value, DisplayUnitType from)
         {
             // convert value to feet (as assumed by API)
             return value = value / ImperialDutRatio(from);

@@ -33,8 +33,7 @@ namespace BrareRio.BIMTools.Export2SOFiCAD
         /// <returns>Number of target units per foot.</returns>
         private static double ImperialDutRatio(DisplayUnitType dut)
         {
-            DisplayUnitType dut_eval_dut = dut;
-            switch (dut_eval_dut)
+            switch (dut)
             {
                 case DisplayUnitType.DUT_DECIMAL_FEET:
                 case DisplayUnitType.DUT_FEET_FRACTIONAL_INCHES:

@@ -279,11 +279,11 @@ namespace BrareRio.BIMTools.Export2SOFiCAD
         /// nfi's decimal digits and separator, e.g. "3.05" when the digits are 2 and the separator
         /// is ".".
         /// </summary>
-        public static void Export2DPoint(String name, UV pt, XmlTextWriter w, NumberFormatInfo nfi, DisplayUnitType dtup = DisplayUnitType.DUT_METERS )
+        public static void Export2DPoint(String name, UV pt, XmlTextWriter w, NumberFormatInfo nfi, DisplayUnitType unit = DisplayUnitType.DUT_METERS )
         {
             w.WriteStartElement(name);
-            w.WriteElementString("X", Unit.ConvertFromAPI(dtup, pt.U).ToString("F", nfi));
-            w.WriteElementString("Y", Unit.ConvertFromAPI(dtup, pt.V).ToString("F", nfi));
+            w.WriteElementString("X", Unit.ConvertFromAPI(unit, pt.U).ToString("F", nfi));
+            w.WriteElementString("Y", Unit.ConvertFromAPI(unit, pt.V).ToString("F", nfi));
             w.WriteEndElement();
         }
         #endregion

@@ -490,8 +490,8 @@ namespace BrareRio.BIMTools.Export2SOFiCAD
                         // Slashes and commas become underscores, so "Level 1/North, West" turns
                         // into "Level 1_North_ West". This text is used both in the DWG file name
                         // and in the Name element.
-                        string stmp123 = name.Replace('/', '_');
-                        stmp123 = stmp123.Replace(',', '_');
+                        string cleanedName = name.Replace('/', '_');
+                        cleanedName = cleanedName.Replace(',', '_');
 
 
                         ICollection<ElementId> eleIds = new List<ElementId>();
@@ -503,7 +503,7 @@ namespace BrareRio.BIMTools.Export2SOFiCAD
                         {
                             // Each view gets its own DWG, named from the export file name, "_" and
                             // the cleaned view name.
-                            bStatus = m_activeDoc.Export(m_exportFolder, m_exportFileName + "_" + stmp123, eleIds, options);
+                            bStatus = m_activeDoc.Export(m_exportFolder, m_exportFileName + "_" + cleanedName, eleIds, options);
                             Trace.WriteLine(" Handled one View");
                         }
                         else
@@ -534,16 +534,16 @@ namespace BrareRio.BIMTools.Export2SOFiCAD
                                 LLPos = new UV(localOrigin.X, localOrigin.Y);
                             }
 
-                            Element sbox = null;
+                            Element viewer = null;
                             for (int i = 0; i < collector.Count; i++)
                             {
-                                string tmp = collector[i].get_Parameter(BuiltInParameter.VIEW_NAME).AsString();
+                                string viewerName = collector[i].get_Parameter(BuiltInParameter.VIEW_NAME).AsString();
                                 // The viewer element is matched by view name and by ownership of
                                 // this sheet. Each exported view therefore needs a viewer on the
                                 // active sheet with the same name.
-                                if ((tmp == name) && (collector[i].OwnerViewId == sheet.Id))
+                                if ((viewerName == name) && (collector[i].OwnerViewId == sheet.Id))
                                 {
-                                    sbox = collector[i];
+                                    viewer = collector[i];
                                     break;
                                 }
                             }
@@ -568,37 +568,37 @@ namespace BrareRio.BIMTools.Export2SOFiCAD
                             // be started again for the next view.
                             if (sheet.getVisibility(enCategory))
                             {
-                                sbobox = sbox.get_BoundingBox(sheet);
+                                sbobox = viewer.get_BoundingBox(sheet);
 
                                 tran.Start("trans1");
                                 sheet.setVisibility(enCategory, false);
 
-                                viewbox = sbox.get_BoundingBox(sheet);
+                                viewbox = viewer.get_BoundingBox(sheet);
 
-                                Parameter param = sbox.get_Parameter(BuiltInParameter.VIEWER_ANNOTATION_CROP_ACTIVE);
+                                Parameter param = viewer.get_Parameter(BuiltInParameter.VIEWER_ANNOTATION_CROP_ACTIVE);
                                 if (param != null)
                                 {
 
                                     int iactive = param.AsInteger();
                                     param.Set(1);
-                                    viewbox = sbox.get_BoundingBox(sheet);
-                                    BoundingBoxUV box123 = view.Outline;
+                                    viewbox = viewer.get_BoundingBox(sheet);
+                                    BoundingBoxUV outline = view.Outline;
                                     param.Set(0);
-                                    viewbox = sbox.get_BoundingBox(sheet);
-                                    box123 = view.Outline;
+                                    viewbox = viewer.get_BoundingBox(sheet);
+                                    outline = view.Outline;
                                 }
                                 tran.RollBack();
                             }
                             else
-                                viewbox = sbox.get_BoundingBox(sheet);
+                                viewbox = viewer.get_BoundingBox(sheet);
                             xmlTextWriter.WriteStartElement("View");
-                            xmlTextWriter.WriteElementString("Name", stmp123);
+                            xmlTextWriter.WriteElementString("Name", cleanedName);
                             // When the viewport sheet number is empty, Title falls back to the
                             // cleaned view name.
-                            string s3 = view.get_Parameter(BuiltInParameter.VIEWPORT_SHEET_NUMBER).AsString();
-                            if (s3.Equals(""))
-                                s3 = stmp123;
-                            xmlTextWriter.WriteElementString("Title", s3);
+                            string title = view.get_Parameter(BuiltInParameter.VIEWPORT_SHEET_NUMBER).AsString();
+                            if (title.Equals(""))
+                                title = cleanedName;
+                            xmlTextWriter.WriteElementString("Title", title);
 
                             xmlTextWriter.WriteElementString("Number", view.get_Parameter(BuiltInParameter.SHEET_NAME).AsString());
 
@@ -630,16 +630,16 @@ namespace BrareRio.BIMTools.Export2SOFiCAD
                                 }
                                 else if (sbobox.Max.Y > viewbox.Max.Y)
                                 {
-                                    XYZ work2 = new XYZ(sbobox.Min.X, sbobox.Max.Y, 0);
-                                    MainData.Export2DPoint("LabelOrigin", work2, xmlTextWriter, nfi);
+                                    XYZ labelOrigin = new XYZ(sbobox.Min.X, sbobox.Max.Y, 0);
+                                    MainData.Export2DPoint("LabelOrigin", labelOrigin, xmlTextWriter, nfi);
 
                                     xmlTextWriter.WriteElementString("LabelDirection", "0");
                                     xmlTextWriter.WriteElementString("LabelInsPt", "OL");
                                 }
                                 else if (sbobox.Max.X > viewbox.Max.X)
                                 {
-                                    XYZ work = new XYZ(sbobox.Max.X, sbobox.Min.Y, 0);
-                                    MainData.Export2DPoint("LabelOrigin", work, xmlTextWriter, nfi);
+                                    XYZ labelOrigin = new XYZ(sbobox.Max.X, sbobox.Min.Y, 0);
+                                    MainData.Export2DPoint("LabelOrigin", labelOrigin, xmlTextWriter, nfi);
 
                                     xmlTextWriter.WriteElementString("LabelDirection", "90");
                                     xmlTextWriter.WriteElementString("LabelInsPt", "UL");
@@ -674,9 +674,9 @@ namespace BrareRio.BIMTools.Export2SOFiCAD
                     }
                     if( sheet != null )
                     {
-                        String stmp2 = m_exportFolder + "\\" + m_exportFileName + " - " + sheet.ViewName;
-                        File.Delete(stmp2 + ".dwg");
-                        File.Delete(stmp2 + ".pcp");
+                        String sheetFile = m_exportFolder + "\\" + m_exportFileName + " - " + sheet.ViewName;
+                        File.Delete(sheetFile + ".dwg");
+                        File.Delete(sheetFile + ".pcp");
                     }
 
                 }

@@ -171,9 +171,9 @@ namespace BrareRio.BIMTools.Export2SOFiCAD
                 m_exportData.ExportFolder = Path.GetDirectoryName(path);
                 m_eExportType = this.m_exportData.ExportType;
 
-                string newname = MainData.LayerFile(m_exportData.ExportFolder, m_exportData.ExportFileName, m_languageType);
+                string layerFile = MainData.LayerFile(m_exportData.ExportFolder, m_exportData.ExportFileName, m_languageType);
 
-                modifyLayerMappings(newname);
+                modifyLayerMappings(layerFile);
 
                 SetVisibility();
             }
@@ -292,9 +292,9 @@ namespace BrareRio.BIMTools.Export2SOFiCAD
                 m_exportData.TemplateFile = Path.GetFileName(path);
                 // The layer file name comes from the export folder and file name, not from the
                 // chosen template path.
-                string newname2 = MainData.LayerFile(m_exportData.ExportFolder, m_exportData.ExportFileName, m_languageType);
+                string layerFile = MainData.LayerFile(m_exportData.ExportFolder, m_exportData.ExportFileName, m_languageType);
 
-                modifyLayerMappings(newname2);
+                modifyLayerMappings(layerFile);
 
             }
         }

@@ -161,8 +161,8 @@ namespace BrareRio.BIMTools.Export2SOFiCAD
             {
                 // save selected settings
                 textBoxSaveAs.Text = path;
-                // This runs before line 150 because it recomputes XMLExists and data.ExportType
-                // for the new path, and line 150 then adopts that type.
+                // This runs before m_eExportType is set below because it recomputes XMLExists and
+                // data.ExportType for the new path, which that assignment then adopts.
                 ValidateExportFolder();
                 // selectedFormat is one-based, so format 1 maps to EnumFileVersion[0].
                 m_exportData.ExportFileVersion = m_exportData.EnumFileVersion[selectedFormat - 1];
@@ -181,8 +181,9 @@ namespace BrareRio.BIMTools.Export2SOFiCAD
 
         private void buttonSave_Click(object sender, EventArgs e)
         {
-            // Validation also overwrites data.ExportType with the derived type; line 173 then
-            // replaces it with the user's choice, so that assignment must stay after this call.
+            // Validation also overwrites data.ExportType with the derived type; the assignment of
+            // ExportType below then replaces it with the user's choice, so that assignment must
+            // stay after this call.
             bool bRet = ValidateExportFolder();
             if (bRet)
             {

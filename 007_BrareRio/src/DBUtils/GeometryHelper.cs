@@ -322,7 +322,7 @@ namespace BrareRio.DBUtils
         // Check if face center intersects with bounding plane (first hit)
         foreach (var bpl in planes)
         {
-          if (isNearesIntersectedFace(doc, view, element, bpl, face))
+          if (isNearestIntersectedFace(doc, view, element, bpl, face))
           {
             facesOut.Add(face);
             break;
@@ -332,7 +332,7 @@ namespace BrareRio.DBUtils
       return facesOut;
     }
 
-    private static bool isNearesIntersectedFace(
+    private static bool isNearestIntersectedFace(
       Document doc,
       View3D view,
       Element element,

@@ -1,4 +1,4 @@
-// Shows 007's geometry jobs on shapes built in the document: a block with a hole, a curve
+// Shows 007's geometry helpers on shapes built in the document: a block with a hole, a curve
 // network, a region and an area load. Runs inside a command, which gives the region test its
 // command context.
 using System;

@@ -9,7 +9,7 @@ using Xunit;
 
 namespace BrareRio.Tests
 {
-  /// <summary>007's geometry jobs on shapes built in the Revit stand-in.</summary>
+  /// <summary>007's geometry helpers on shapes built in the Revit stand-in.</summary>
   public class GeometryTests
   {
     readonly Autodesk.Revit.ApplicationServices.Application m_app = new Autodesk.Revit.ApplicationServices.Application();

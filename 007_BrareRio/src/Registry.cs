@@ -24,7 +24,7 @@ namespace BrareRio
     {
       // Predefined handle for HKEY_LOCAL_MACHINE.
       UIntPtr hKey = (UIntPtr)0x80000002;
-      IntPtr iReturn;
+      IntPtr hSubKey;
       UInt32 iType = 0, iLen = 0;
       int ireturn = 0;
       string sValue = string.Empty;
@@ -32,20 +32,20 @@ namespace BrareRio
       {
         // 0x201 requests query-value access together with the 32-bit registry view flag, so on a
         // 64-bit system the redirected view is read.
-        ireturn = RegOpenKeyEx_DllImport(hKey, strSubKey, 0, 0x201, out iReturn);
+        ireturn = RegOpenKeyEx_DllImport(hKey, strSubKey, 0, 0x201, out hSubKey);
         if (ireturn == 0)
         {
           // The first call passes no buffer and only asks for the required size in iLen.
-          ireturn = RegQueryValueEx_DllImport(iReturn, strKey, 0, out iType, null, ref iLen);
+          ireturn = RegQueryValueEx_DllImport(hSubKey, strKey, 0, out iType, null, ref iLen);
           if (ireturn == 0)
           {
             System.Text.StringBuilder strData = new System.Text.StringBuilder((int)iLen);
-            ireturn = RegQueryValueEx_DllImport(iReturn, strKey, 0, out iType, strData, ref iLen);
+            ireturn = RegQueryValueEx_DllImport(hSubKey, strKey, 0, out iType, strData, ref iLen);
             // Failure at any step leaves the result as the empty string, and no exception is
             // thrown for missing keys.
             sValue = strData.ToString();
           }
-          RegCloseKey_DllImport(iReturn);
+          RegCloseKey_DllImport(hSubKey);
         }
       }
       catch (Exception ex)

@@ -14,8 +14,8 @@ namespace BrareRio
             try
             {
                 System.IO.Stream s = app.GetManifestResourceStream(imagePath);
-                System.Windows.Media.Imaging.PngBitmapDecoder icoDecoder = new System.Windows.Media.Imaging.PngBitmapDecoder(s, System.Windows.Media.Imaging.BitmapCreateOptions.PreservePixelFormat, System.Windows.Media.Imaging.BitmapCacheOption.Default);
-                return icoDecoder.Frames[0];
+                System.Windows.Media.Imaging.PngBitmapDecoder pngDecoder = new System.Windows.Media.Imaging.PngBitmapDecoder(s, System.Windows.Media.Imaging.BitmapCreateOptions.PreservePixelFormat, System.Windows.Media.Imaging.BitmapCacheOption.Default);
+                return pngDecoder.Frames[0];
             }
             catch
             {

@@ -100,10 +100,10 @@ namespace BrareRio
                 }
                 message = message + "\n" + m_resMgr.GetString("REALLY_COPY");
 
-                DialogResult result1 = System.Windows.Forms.MessageBox.Show(message, "BrareRio", MessageBoxButtons.YesNo, MessageBoxIcon.Question);
+                DialogResult result = System.Windows.Forms.MessageBox.Show(message, "BrareRio", MessageBoxButtons.YesNo, MessageBoxIcon.Question);
 
                 // OK is accepted too, though the dialog only offers Yes and No.
-                if (result1 != DialogResult.Yes && result1 != DialogResult.OK)
+                if (result != DialogResult.Yes && result != DialogResult.OK)
                 {
                     return 0;
                 }

@@ -87,9 +87,9 @@ namespace BrareRio.Utils
 
                 // take care of consistent localization of Identifiers and Text strings
                 ResourceProvider rs = PureMgdUtilsResourceMgr.instance().getProvider();
-                string s1 = rs.GetString("INVALID_LINE");
-                string s2 = rs.GetString("CURVE_MUST_BE_STRAIGHT");
-                TaskDialog.Show(s1, s2);
+                string title = rs.GetString("INVALID_LINE");
+                string message = rs.GetString("CURVE_MUST_BE_STRAIGHT");
+                TaskDialog.Show(title, message);
             }
             while (true);
 

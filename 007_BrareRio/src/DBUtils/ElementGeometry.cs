@@ -660,10 +660,10 @@ namespace BrareRio.DBUtils
 
 					// Loops are matched by index and their edges by index, so loops or edges
 					// listed in another order fail the comparison.
-					for (int faceIndex = 0; faceIndex < thisBoundary.Size; ++faceIndex)
+					for (int loopIndex = 0; loopIndex < thisBoundary.Size; ++loopIndex)
 					{
-						EdgeArray thisEdges = thisBoundary[faceIndex];
-						EdgeArray otherEdges = otherBoundary[faceIndex];
+						EdgeArray thisEdges = thisBoundary[loopIndex];
+						EdgeArray otherEdges = otherBoundary[loopIndex];
 
 						if (thisEdges.Size != otherEdges.Size)
 							return false;

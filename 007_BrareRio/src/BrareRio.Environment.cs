@@ -81,7 +81,7 @@ namespace BrareRio
       else
       {
         string sPaths = m_supportPaths.asString();
-        sub.SetValue("SupportPaths", (object)sPaths, RegistryValueKind.String);
+        sub.SetValue("SupportPaths", sPaths, RegistryValueKind.String);
       }
 
       sub.Close();
@@ -130,7 +130,7 @@ namespace BrareRio
       catch
       {
         // Any failure only shows a message; m_dirs may then hold PATH alone.
-        MessageBox.Show(string.Format("Failed to initialise the environment of the BrareRio addin {0}!", m_addin.Name).ToString());
+        MessageBox.Show(string.Format("Failed to initialise the environment of the BrareRio addin {0}!", m_addin.Name));
       }
     }
 

@@ -295,7 +295,7 @@ namespace BrareRio.DBUtils
 
         public static Element GetProjectInfoElem(Document doc)
         {
-            return doc.ProjectInformation as Element;
+            return doc.ProjectInformation;
         }
 
         /// <summary>

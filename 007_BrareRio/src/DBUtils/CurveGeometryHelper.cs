@@ -138,8 +138,7 @@ namespace BrareRio.DBUtils
                 output[distance.Key] = new List<double>();
                 foreach(var value in distance.Value)
                 {
-                    double doubleVal = value;
-                    output[distance.Key].Add(doubleVal);
+                    output[distance.Key].Add(value);
                 }
             }
 

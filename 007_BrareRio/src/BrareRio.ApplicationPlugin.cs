@@ -85,7 +85,7 @@ namespace BrareRio
     public virtual void OnDocumentOpened(System.Object sender, DocumentOpenedEventArgs e) { }
     /// <summary>
     /// Not one of the standard document event handlers; Application raises it from view activation
-    /// when the active document's path changes.
+    /// when the active document changes.
     /// </summary>
     public virtual void OnDocumentSwitched(UIApplication uiApp, Document doc) { }
     

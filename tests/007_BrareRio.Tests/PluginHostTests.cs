@@ -78,7 +78,7 @@ namespace BrareRio.Tests
     }
 
     [Fact]
-    public void ViewActivationSwitchesDocumentOnlyAcrossPaths()
+    public void ViewActivationSwitchesDocumentOnlyAcrossDocuments()
     {
       var app = new Autodesk.Revit.ApplicationServices.Application();
       var uiApp = new UIApplication(app);
